@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
+using System.Xml;
+
+namespace ShadowShapes {
+    /// <summary>
+    /// Item catalogue loaded from XML, with a separate subset used while the game runs in trial
+    /// mode.
+    /// </summary>
+    static class Items {
+        public static readonly string XmlItemsFile = "content/items.xml";
+
+        static readonly Dictionary<string, Item> ItemList = new Dictionary<string, Item>();
+        static readonly Dictionary<string, Item> TrialItems = new Dictionary<string, Item>();
+
+        public static void LoadContent(Game g) {
+            XmlReader xml = XmlReader.Create(XmlItemsFile);
+            while(xml.Read()) {
+                if(xml.NodeType != XmlNodeType.Element || xml.Name != Item.XmlItemName)
+                    continue;
+                var z = new Item(g, xml);
+                // Dictionary.Add throws on a duplicate name, so every item name in the file has to
+                // be unique.
+                ItemList.Add(z.Name, z);
+                if (z.InTrial) {
+                    TrialItems.Add(z.Name, z);
+                }
+            }
+            // Fewer than four items in either set is rejected at load, as the messages say
+            // selection would otherwise loop forever.
+            if(ItemList.Count < 4)
+                throw new InvalidOperationException("Infinite loops, less than 4 items.");
+            if(TrialItems.Count < 4)
+                throw new InvalidOperationException("Infinite loops, less than 4 items (trial).");
+        }
+
+        public static int ItemCount {
+            get {
+                // Trial state is checked on every call, so the count follows the current license
+                // without reloading.
+                return (Guide.IsTrialMode ? TrialItems : ItemList).Count;
+            }
+        }
+
+        public static Item SelectNextItem() {
+            var d = Guide.IsTrialMode ? TrialItems : ItemList;
+            var z = Utils.RandomSelection(d.Keys);
+            return d[z];
+        }
+
+        public static List<string> GetAllItems() {
+            // Always lists the full catalogue, even in trial mode.
+            return new List<string>(ItemList.Keys);
+        }
+
+        public static Item GetItem(string itemName) {
+            Item ret = null;
+            // Unknown names give null rather than throwing; only the full catalogue is searched.
+            if (!ItemList.TryGetValue(itemName, out ret)) {
+                return null;
+            }
+            return ret;
+        }
+    }
+}

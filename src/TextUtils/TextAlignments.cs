@@ -1,0 +1,6 @@
+namespace TextUtils {
+    /// <summary>
+    /// Horizontal placement of text within a box.
+    /// </summary>
+    public enum TextAlignments { Left, Right, Center }
+}
