@@ -8,7 +8,6 @@ using Buttons = Microsoft.Xna.Framework.Input.Buttons;
 
 namespace JalraBex
 {
-	public enum DisplayState { Main, Closed, Detail, Screenshots }
 	public class UnAdComp : DrawableGameComponent
 	{
 		#region Constants
@@ -315,7 +314,7 @@ namespace JalraBex
 			Spb = new SpriteBatch(Game.GraphicsDevice);
 			Pixel = new Texture2D(Game.GraphicsDevice, 1, 1);
 			Pixel.SetData(new Color[] {Color.White});
-			AButtonTex = Game.Content.Load<Texture2D>("button-a");
+			AButtonTex = Game.Content.Load<Texture2D>("button-A");
 			
 			ApplyColors();
 		}

@@ -146,7 +146,7 @@ namespace ShadowShapes
 		bool curtainSound = false, magicSound = false;
 		SoundEffect sfx;
 
-		public CutInScreen(bool isMessage, string str, float curtainStart, float curtainEnd)
+		public CutInScreen(bool isMessage, string str, float curtainStart = 0, float curtainEnd = 0)
 		{
 
 			TransitionOnTime = Utils.OneSecond;

@@ -80,7 +80,7 @@ namespace ScreenManagement
         /// <summary>
         /// Adds a new screen to the screen manager.
         /// </summary>
-        public void AddScreen(GameScreen screen, PlayerIndex? controllingPlayer)
+        public void AddScreen(GameScreen screen, PlayerIndex? controllingPlayer = null)
         {
             screen.ControllingPlayer = controllingPlayer;
             screen.Owner = this;

@@ -541,7 +541,7 @@ namespace ShadowShapes
             for (int i = 0; i < GD.PlayerCount; ++i)
             {
                 int score = GD.Scores[i];
-                PlayerStatus status = GD.CurrentRound.PlayerGuesses[i] == 0 ? PlayerStatus.Waiting : PlayerStatus.Closed;
+                PlayerStatus status = GD.CurrentRound.PlayerGuesses[i] == 0 ? PlayerStatus.Watching : PlayerStatus.Selected;
                 DrawHelper.DrawPlayerData(Owner.SpriteBatch, i, GD.PlayerCount, GD.GetPlayerName(i), score, status);
             }
             // Round #/#Players (bottom right)

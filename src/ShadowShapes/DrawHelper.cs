@@ -10,6 +10,11 @@ using Microsoft.Xna.Framework.Net;
 
 namespace ShadowShapes {
 	static class DrawHelper {
+		/// <summary>
+		/// Indices into Fonts: L the menu size, XL the title size.
+		/// </summary>
+		public enum FONT_LABEL { L = 4, XL = 5 }
+
 		public static bool CurtainBoxHack = false;
 
 		public static readonly Buttons[] DrawableButtons = new Buttons[] {
@@ -285,7 +290,7 @@ namespace ShadowShapes {
 			sb.DrawString(Fonts[3], scoreBoard, pos + ScoreOffset,
 					Color.Lerp(Color.Black, Color.Red, score >= 0 ? 0 : .42f), 0, Fonts[3].GetCenter(scoreBoard),
 					scoreScale, SpriteEffects.None, 0f);
-			if (status == PlayerStatus.None) return;
+			if (status == PlayerStatus.Watching) return;
 			if (status == PlayerStatus.Selected)
 				sb.Draw(checkmark, pos + IconOffset, null, Color.White, 0,
 						checkmark.GetCenter(), .5f, SpriteEffects.None, 0f);

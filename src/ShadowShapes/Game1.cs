@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Net;
-using Microsoft.Xna.Framework.Storage;
 using ScreenManagement;
 using Microsoft.Xna.Framework.GamerServices;
 
@@ -38,6 +37,9 @@ namespace ShadowShapes
             graphics.PreferredBackBufferWidth = 1280;
             graphics.PreferredBackBufferHeight = 720;
             graphics.PreferMultiSampling = true;
+            // The console used 4 samples; asking for more fails where the driver offers 4.
+            graphics.PreparingDeviceSettings += (sender, e) => e.GraphicsDeviceInformation.PresentationParameters.MultiSampleCount =
+                Math.Min(4, e.GraphicsDeviceInformation.PresentationParameters.MultiSampleCount);
             graphics.ApplyChanges();
 
             this.Content.RootDirectory = "Content";

@@ -170,7 +170,7 @@ namespace ShadowShapes
                     GD.PlayerCount,
                     this.Names[i],
                     GD.Scores[i],
-                    WinSet.Contains(i) ? PlayerStatus.Winner : PlayerStatus.Normal
+                    WinSet.Contains(i) ? PlayerStatus.Selected : PlayerStatus.Watching
                 );
             }
 

@@ -11,7 +11,7 @@ namespace ShadowShapes {
     /// mode.
     /// </summary>
     static class Items {
-        public static readonly string XmlItemsFile = "content/items.xml";
+        public static readonly string XmlItemsFile = "Content/items.xml";
 
         static readonly Dictionary<string, Item> ItemList = new Dictionary<string, Item>();
         static readonly Dictionary<string, Item> TrialItems = new Dictionary<string, Item>();

@@ -118,6 +118,12 @@ namespace ShadowShapes
             TransitionOffTime = Utils.ThirdSecond;
         }
 
+        public MBoxScreen(string msg, Color textColor)
+            : this(msg)
+        {
+            TextColor = textColor;
+        }
+
         public override void HandleInput(InputState input)
         {
             // IsExiting is read before the base call so the wait screen is added only on the frame

@@ -322,9 +322,9 @@ namespace ShadowShapes
 
 				int endScore = GD.Scores[ix] - ScoreDelta[ix];
 
-				PlayerStatus status = !GD.CurrentRound.PlayerGuesses[ix].Equals(GameData.ButtonID.NONE)
-					? PlayerStatus.ANSWERED+GameData.GetIndexOfButton(GD.CurrentRound.PlayerGuesses[ix])
-					: PlayerStatus.UNANSWERED;
+				PlayerStatus status = GD.CurrentRound.PlayerGuesses[ix] != default(Buttons)
+					? PlayerStatus.BtnA+GameData.GetIndexOfButton(GD.CurrentRound.PlayerGuesses[ix])
+					: PlayerStatus.Watching;
 
 				DrawHelper.DrawPlayerData(Owner.SpriteBatch, ix, GD.PlayerCount,
 					GD.GetPlayerName(ix), endScore, status);

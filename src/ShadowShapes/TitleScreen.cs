@@ -204,7 +204,7 @@ namespace ShadowShapes
 
 		private void drawIntro()
 		{
-			Texture2D t = Game1.DranorenDotCom;
+			Texture2D t = Game1.UnalliedDotCom;
 
 			// Splash grows linearly from 1.1x to 1.5x scale over the intro.
 			float scale = 1.1f + 0.4f * (1f - (float)introTime.TotalSeconds / IntroSecs);
@@ -228,7 +228,7 @@ namespace ShadowShapes
 		}
 
 
-		public static void PlayCurtainSound(bool doubleWoosh)
+		public static void PlayCurtainSound(bool doubleWoosh = false)
 		{
 			if (doubleWoosh)
 				curtainSound2.Play(1f * UserSoundSetting, 0f, 0f);

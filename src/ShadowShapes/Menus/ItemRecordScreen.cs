@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using ScreenManagement;
-using Utils = TextUtils.Utils;
 
 namespace ShadowShapes.Menus {
     /// <summary>

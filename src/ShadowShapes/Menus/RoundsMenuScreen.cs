@@ -58,7 +58,7 @@ namespace ShadowShapes.Menus
                 this.Owner.AddScreen(new MBoxScreen("Keep playing more to unlock these longer games!"), null);
             else if (entryIndex > 0 && Guide.IsTrialMode)
                 this.Owner.AddScreen(new MBoxScreen("Sorry, you can only play 3 Round matches in the Trial. " +
-                    "When you get the full game these longer matches end with an exciting Lightning Round, so don't delay - upgrade today!", Utils.ColorRed), null);
+                    "When you get the full game these longer matches end with an exciting Lightning Round, so don't delay - upgrade today!", Utils.SoloCupRed), null);
             else
             {
                 int rounds = RoundLengths[entryIndex];
