@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -9,6 +11,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using ScreenManagement;
 using ShadowShapes;
+using Xunit;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -35,7 +38,7 @@ namespace ShadowShapes.Tests
             {
                 Directory.SetCurrentDirectory(AppContext.BaseDirectory);
                 Game = new Game1();
-                Game.RunOneFrame();
+                Frame();
                 Manager = Game.Components.OfType<ScreenManager>().Single();
             });
         }
@@ -65,7 +68,7 @@ namespace ShadowShapes.Tests
         /// Steps the screen manager's own Update by game time, 1/60 s at a time, and draws one frame
         /// at the end.
         /// </summary>
-        public static void Step(double seconds)
+        public static void Step(double seconds, bool draw = true)
         {
             var dt = TimeSpan.FromSeconds(1 / 60.0);
             for (double t = 0; t < seconds; t += dt.TotalSeconds)
@@ -75,6 +78,16 @@ namespace ShadowShapes.Tests
                 DrawHelper.GTime = gt;
                 Manager.Update(gt);
             }
+            if (draw)
+                Frame();
+        }
+
+        /// <summary>
+        /// One tick of the real game: one update of 1/60 s and one draw.
+        /// </summary>
+        public static void Frame()
+        {
+            Game.ResetElapsedTime();
             Game.RunOneFrame();
         }
 
@@ -85,8 +98,76 @@ namespace ShadowShapes.Tests
         /// </summary>
         public static void Press(PlayerIndex player, params Buttons[] buttons)
         {
+            for (int i = 0; i < 600 && Top.ScreenState != ScreenState.Active; i++)
+                Step(1 / 60.0, false);
+            Assert.Equal(ScreenState.Active, Top.ScreenState);
             Top.HandleInput(Input(player, buttons));
+            Step(0.1);
         }
+
+        public static void Press(params Buttons[] buttons)
+        {
+            Press(PlayerIndex.One, buttons);
+        }
+
+        /// <summary>
+        /// The texts of a menu's entries.
+        /// </summary>
+        public static string[] Entries(GameScreen menu)
+        {
+            var entries = (List<MenuEntry>)typeof(MenuScreen).GetProperty("MenuEntries", Hidden).GetValue(menu);
+            return entries.Select(e => e.Text).ToArray();
+        }
+
+        public static int Selected(GameScreen menu)
+        {
+            return (int)typeof(MenuScreen).GetProperty("SelectedIndex", Hidden).GetValue(menu);
+        }
+
+        /// <summary>
+        /// Moves a menu's selection to the entry with that text and picks it.
+        /// </summary>
+        public static void Choose(string entry)
+        {
+            var menu = Top;
+            int target = Array.IndexOf(Entries(menu), entry);
+            Assert.True(target >= 0, entry + " is not in " + string.Join(", ", Entries(menu)));
+            while (Selected(menu) != target)
+                Press(Buttons.DPadDown);
+            Press(Buttons.A);
+        }
+
+        /// <summary>
+        /// The title screen's A: the main menu, over the title.
+        /// </summary>
+        public static Menus.MainMenuScreen MainMenu()
+        {
+            BackToTitle();
+            Press(Buttons.A);
+            return Assert.IsType<Menus.MainMenuScreen>(Top);
+        }
+
+        /// <summary>
+        /// No games played and no items seen; the game keeps them in memory for the whole run.
+        /// </summary>
+        public static void ResetRecords()
+        {
+            typeof(Records).GetField("GamesPlayed", BindingFlags.NonPublic | BindingFlags.Static)
+                .SetValue(null, new int[2, Menus.RoundsMenuScreen.MaxRoundLengths]);
+            foreach (var name in Records.ItemsEncountered.Keys.ToList())
+                Records.ItemsEncountered[name] = 0;
+        }
+
+        /// <summary>
+        /// Whether the pad's motors have a pulse waiting or running.
+        /// </summary>
+        public static bool Pulsing(PlayerIndex player)
+        {
+            var pulses = (TimeSpan[])typeof(Vibrator).GetField("pulses", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            return pulses[(int)player] != TimeSpan.Zero;
+        }
+
+        const BindingFlags Hidden = BindingFlags.NonPublic | BindingFlags.Instance;
 
         public static InputState Input(PlayerIndex player, params Buttons[] buttons)
         {
