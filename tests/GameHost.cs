@@ -167,6 +167,23 @@ namespace ShadowShapes.Tests
             return pulses[(int)player] != TimeSpan.Zero;
         }
 
+        /// <summary>
+        /// Steps the game until a screen of that type is on top and active.
+        /// </summary>
+        public static T WaitFor<T>(double seconds = 15) where T : GameScreen
+        {
+            for (double t = 0; t < seconds && !(Top is T && Top.ScreenState == ScreenState.Active); t += 1 / 60.0)
+                Step(1 / 60.0, false);
+            Frame();
+            Assert.IsType<T>(Top);
+            return (T)Top;
+        }
+
+        public static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, Hidden).GetValue(owner);
+        }
+
         const BindingFlags Hidden = BindingFlags.NonPublic | BindingFlags.Instance;
 
         public static InputState Input(PlayerIndex player, params Buttons[] buttons)

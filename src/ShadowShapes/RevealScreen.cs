@@ -262,7 +262,7 @@ namespace ShadowShapes
 			drawCenterItem();
 			// Clears only depth, so the 3D item stays visible while the 2D passes are not hidden
 			// behind it.
-			Owner.GraphicsDevice.Clear(ClearOptions.DepthBuffer, Color.Transparent, float.MaxValue, 0);
+			Owner.GraphicsDevice.Clear(ClearOptions.DepthBuffer, Color.Transparent, 1f, 0);
 
 			Owner.SpriteBatch.Begin();
 			drawScene();
