@@ -33,8 +33,13 @@ namespace ShadowShapes.Tests
             foreach (var pad in pads)
                 Press(pad, Buttons.A);
             Press(pads[0], Buttons.A);
-            WaitFor<ComSelectMenuScreen>();
+            if (coms == null)
+                return;
+            if (pads.Length < 4)
+                WaitFor<ComSelectMenuScreen>();
             Choose(coms);
+            if (length == null)
+                return;
             WaitFor<RoundsMenuScreen>();
             Choose(length);
         }
@@ -94,6 +99,9 @@ namespace ShadowShapes.Tests
                     Assert.True(Records.ItemsEncountered[data.CurrentRound.Item.Name] > 1);
                     if (r == 0)
                         AssertItemDrawn();
+                    // The reveal rumbles the pads of the humans who answered.
+                    Step(1.5);
+                    Assert.True(Pulsing(PlayerIndex.Three));
                     if (r < 2)
                     {
                         Press(Buttons.A);
@@ -108,6 +116,85 @@ namespace ShadowShapes.Tests
                 Assert.IsType<MainMenuScreen>(Top);
                 using (var iso = Utils.GetIso())
                     Assert.False(iso.FileExists(Records.RecordFile));
+                ResetRecords();
+            });
+        }
+
+        [Fact]
+        public void PlayerSelectJoinsLeavesAndNamesThePads()
+        {
+            Do(() =>
+            {
+                using (new VirtualPad())
+                {
+                    MainMenu();
+                    Choose("Play");
+                    Assert.IsType<MBoxScreen>(Top);
+                    Press(Buttons.B);
+                    var select = WaitFor<PlayerSelectScreen>();
+                    Assert.Equal(new[] { "One", "Disconnected", "Disconnected", "Disconnected" }, Field<string[]>(select, "ControllerNames"));
+                    Press(PlayerIndex.Two, Buttons.A);
+                    Press(PlayerIndex.Two, Buttons.B);
+                    Assert.Equal(new[] { false, false, false, false }, Field<bool[]>(select, "Selected"));
+                    Press(PlayerIndex.Two, Buttons.A);
+                    Press(PlayerIndex.Four, Buttons.A);
+                    Assert.Equal(new[] { false, true, false, true }, Field<bool[]>(select, "Selected"));
+                    // B from a pad that has not joined backs out.
+                    Press(PlayerIndex.One, Buttons.B);
+                    WaitFor<MainMenuScreen>();
+                }
+            });
+        }
+
+        [Fact]
+        public void ComSelectOffersWhatTheSeatsLeave()
+        {
+            Do(() =>
+            {
+                MainMenu();
+                StartMatch(new[] { PlayerIndex.One }, null, null);
+                Assert.Equal(new[] { "1 Player + 1 COM", "1 Player + 2 COMs", "1 Player + 3 COMs" }, Entries(WaitFor<ComSelectMenuScreen>()));
+                Choose("1 Player + 3 COMs");
+                Assert.Equal(3, Field<int>(WaitFor<RoundsMenuScreen>(), "Cpus"));
+                Press(Buttons.B);
+                WaitFor<MainMenuScreen>();
+
+                StartMatch(new[] { PlayerIndex.Two, PlayerIndex.Three }, "2 Players Only", null);
+                Assert.Equal(0, Field<int>(WaitFor<RoundsMenuScreen>(), "Cpus"));
+                Press(Buttons.B);
+                WaitFor<MainMenuScreen>();
+
+                // Four players leave no seat for a COM.
+                StartMatch(new[] { PlayerIndex.One, PlayerIndex.Two, PlayerIndex.Three, PlayerIndex.Four }, null, null);
+                Assert.DoesNotContain(Manager.GetScreens(), screen => screen is ComSelectMenuScreen);
+                Assert.Equal(new[] { true, true, true, true }, Field<bool[]>(WaitFor<RoundsMenuScreen>(), "Humans"));
+            });
+        }
+
+        [Fact]
+        public void LongerGamesUnlockWithPlayAndNeedTheFullGame()
+        {
+            Do(() =>
+            {
+                MainMenu();
+                ResetRecords();
+                StartMatch(new[] { PlayerIndex.One }, "1 Player + 1 COM", null);
+                var lengths = WaitFor<RoundsMenuScreen>();
+                Assert.Equal(new[] { "3 Rounds", "5 Rounds", "10 Rounds", "? Rounds", "? Rounds", "? Rounds" }, Entries(lengths));
+                Choose("10 Rounds");
+                Assert.Equal(Utils.SoloCupRed, Assert.IsType<MBoxScreen>(Top).TextColor);
+                Press(Buttons.A);
+                WaitFor<RoundsMenuScreen>();
+                Choose("? Rounds");
+                Assert.IsType<MBoxScreen>(Top);
+                Press(Buttons.A);
+                WaitFor<RoundsMenuScreen>();
+                Press(Buttons.B);
+
+                for (int i = 0; i < 3; i++)
+                    Records.AddGamePlayed(10);
+                StartMatch(new[] { PlayerIndex.One }, "1 Player + 1 COM", null);
+                Assert.Equal(new[] { "3 Rounds", "5 Rounds", "10 Rounds", "15 Rounds", "? Rounds", "? Rounds" }, Entries(WaitFor<RoundsMenuScreen>()));
                 ResetRecords();
             });
         }
