@@ -198,5 +198,175 @@ namespace ShadowShapes.Tests
                 ResetRecords();
             });
         }
+
+        [Fact]
+        public void BoughtFiveRoundsEndWithLightningRoundsAndAreRecorded()
+        {
+            Do(() =>
+            {
+                Guide.IsBought = true;
+                try
+                {
+                    DeleteRecords();
+                    MainMenu();
+                    ResetRecords();
+                    StartMatch(new[] { PlayerIndex.Two }, "1 Player + 1 COM", "5 Rounds");
+                    string cutIn = null;
+                    for (int r = 0; r < 7; r++)
+                    {
+                        var data = Round(out var round);
+                        Assert.Equal(r >= 4, data.IsLightningRound);
+                        Assert.Equal(r == 2 ? "point2x" : r == 4 ? "lightning" : null, cutIn);
+                        var timer = Field<CountdownTimer>(round, "CDT");
+                        if (data.IsLightningRound)
+                        {
+                            // The first answer closes the round for everyone and rushes its timer.
+                            var elapsed = timer.Elapsed;
+                            Press(PlayerIndex.Two, data.CurrentRound.CorrectButton);
+                            if (data.CurrentRound.PlayerScores[0] > 0)
+                                Assert.True(timer.Elapsed - elapsed > System.TimeSpan.FromSeconds(1));
+                        }
+                        else
+                            Press(PlayerIndex.Two, data.CurrentRound.CorrectButton);
+                        WaitFor<RevealScreen>();
+                        using (var iso = Utils.GetIso())
+                            Assert.Equal(r > 0, iso.FileExists(Records.RecordFile));
+                        if (r == 6)
+                            break;
+                        if (!data.IsLightningRound)
+                            Press(Buttons.A);
+                        // A lightning round's reveal goes on by itself.
+                        while (Top is RevealScreen)
+                            Step(0.1, false);
+                        var cut = Top as CutInScreen;
+                        cutIn = cut == null ? null : Field<string>(cut, "Str");
+                    }
+                    Press(Buttons.A);
+                    WaitFor<GameoverScreen>();
+                    Press(Buttons.A);
+                    WaitFor<MainMenuScreen>();
+
+                    // The next start reads the records back.
+                    var seen = Records.GetItemsEncountered();
+                    Assert.True(seen >= 7);
+                    Assert.Equal(1, Records.GetGamesPlayed(1, true));
+                    Restart();
+                    Assert.Equal(1, Records.GetGamesPlayed(1, true));
+                    Assert.Equal(seen, Records.GetItemsEncountered());
+
+                    // A file of another version is ignored.
+                    using (var iso = Utils.GetIso())
+                    using (var writer = new BinaryWriter(iso.OpenFile(Records.RecordFile, FileMode.Create)))
+                    {
+                        writer.Write(2);
+                        for (int i = 0; i < 12; i++)
+                            writer.Write(1);
+                        writer.Write(0);
+                    }
+                    Restart();
+                    Assert.Equal(0, Records.TotalGames);
+                    Assert.Equal(0, Records.GetItemsEncountered());
+                }
+                finally { Guide.IsBought = false; ResetRecords(); }
+            });
+        }
+
+        /// <summary>
+        /// A new start: nothing in memory, a new title screen, and its select.
+        /// </summary>
+        static void Restart()
+        {
+            ResetRecords();
+            Records.ItemsEncountered.Clear();
+            var title = new TitleScreen();
+            Manager.AddScreen(title);
+            Step(TitleScreen.IntroSecs + 1);
+            Press(Buttons.A);
+            Manager.RemoveScreen(Top);
+            Manager.RemoveScreen(title);
+        }
+
+        [Fact]
+        public void PauseContinuesTeachesAndQuitsToTheMainMenu()
+        {
+            Do(() =>
+            {
+                MainMenu();
+                StartMatch(new[] { PlayerIndex.One }, "1 Player + 1 COM", "3 Rounds");
+                var data = Round(out var round);
+                Press(Buttons.Start);
+                Choose("Continue");
+                Assert.Same(round, WaitFor<CountdownScreen>());
+
+                // A pad that comes loose pauses too.
+                var input = Input(PlayerIndex.One);
+                input.CurrentGamePadStates[0] = new GamePadState();
+                round.HandleInput(input);
+                Step(0.1);
+                WaitFor<PauseMenu>();
+                Choose("How to Play");
+                Assert.IsType<TutorialScreen>(Top);
+                Press(Buttons.B);
+                WaitFor<PauseMenu>();
+                Choose("Continue");
+
+                WaitFor<RevealScreen>();
+                Press(Buttons.Start);
+                Assert.IsType<PauseMenu>(Top);
+                Choose("Quit");
+                WaitFor<MainMenuScreen>();
+                Assert.DoesNotContain(Manager.GetScreens(), screen => screen is RevealScreen || screen is PauseMenu);
+                Assert.Same(typeof(TitleScreen).GetField("themeSong", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null),
+                    Microsoft.Xna.Framework.Media.MediaPlayer.Queue.ActiveSong);
+            });
+        }
+
+        [Fact]
+        public void TiedWinnersShareTheWinAndTheThirdGameUnlocksHard()
+        {
+            Do(() =>
+            {
+                MainMenu();
+                ResetRecords();
+                Records.AddGamePlayed(3);
+                Records.AddGamePlayed(3);
+                StartMatch(new[] { PlayerIndex.One, PlayerIndex.Two }, "2 Players Only", "3 Rounds");
+                for (int r = 0; r < 3; r++)
+                {
+                    Round(out var round);
+                    WaitFor<RevealScreen>();
+                    Press(Buttons.A);
+                }
+                var over = WaitFor<GameoverScreen>();
+                Assert.Equal(new[] { 0, 1 }, Field<int[]>(over, "WinSet"));
+                Assert.True(Records.HardUnlocked);
+                Press(Buttons.A);
+                Assert.IsType<MBoxScreen>(Top);
+                Press(Buttons.A);
+                WaitFor<MainMenuScreen>();
+                ResetRecords();
+            });
+        }
+
+        [Fact]
+        public void HardComsAnswerSoonerAndMoreOftenRight()
+        {
+            Do(() =>
+            {
+                MainMenu();
+                StartMatch(new[] { PlayerIndex.One }, "1 Player + 3 COMs", "3 Rounds");
+                var round = WaitFor<CountdownScreen>();
+                var selection = typeof(CountdownScreen).GetMethod("getAiSelectionOdds", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                var correctness = typeof(CountdownScreen).GetMethod("getAiCorrectnessOdds", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                try
+                {
+                    float easySooner = (float)selection.Invoke(round, new object[] { 3 }), easyRight = (float)correctness.Invoke(round, new object[] { 1 });
+                    TitleScreen.DifficultySetting = 1;
+                    Assert.True((float)selection.Invoke(round, new object[] { 3 }) > easySooner);
+                    Assert.True((float)correctness.Invoke(round, new object[] { 1 }) > easyRight);
+                }
+                finally { TitleScreen.DifficultySetting = 0; }
+            });
+        }
     }
 }
