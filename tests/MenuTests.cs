@@ -244,9 +244,9 @@ namespace ShadowShapes.Tests
                     Assert.Equal(JalraBex.DisplayState.Detail, ads.DisplayState);
                     pad.Tap(VirtualPad.A);
                     Assert.Equal(JalraBex.DisplayState.Screenshots, ads.DisplayState);
-                    int shot = (int)typeof(JalraBex.UnAdComp).GetField("SsIx", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ads);
+                    int shot = Field<int>(ads, "SsIx");
                     pad.Tap(VirtualPad.DPadRight);
-                    Assert.NotEqual(shot, (int)typeof(JalraBex.UnAdComp).GetField("SsIx", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ads));
+                    Assert.NotEqual(shot, Field<int>(ads, "SsIx"));
                     pad.Tap(VirtualPad.B);
                     Assert.Equal(JalraBex.DisplayState.Detail, ads.DisplayState);
                     pad.Tap(VirtualPad.B);
