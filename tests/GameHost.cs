@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using ScreenManagement;
 using ShadowShapes;
@@ -158,6 +159,16 @@ namespace ShadowShapes.Tests
         }
 
         /// <summary>
+        /// Runs the body with the full game bought, and puts the game back in trial after.
+        /// </summary>
+        public static void Bought(Action body)
+        {
+            Guide.IsBought = true;
+            try { body(); }
+            finally { Guide.IsBought = false; }
+        }
+
+        /// <summary>
         /// Whether the pad's motors have a pulse waiting or running.
         /// </summary>
         public static bool Pulsing(PlayerIndex player)
@@ -183,7 +194,7 @@ namespace ShadowShapes.Tests
             return (T)owner.GetType().GetField(name, Hidden).GetValue(owner);
         }
 
-        const BindingFlags Hidden = BindingFlags.NonPublic | BindingFlags.Instance;
+        public const BindingFlags Hidden = BindingFlags.NonPublic | BindingFlags.Instance;
 
         public static InputState Input(PlayerIndex player, params Buttons[] buttons)
         {

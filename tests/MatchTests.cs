@@ -110,7 +110,7 @@ namespace ShadowShapes.Tests
                     }
                 }
                 Press(Buttons.A);
-                var over = WaitFor<GameoverScreen>();
+                WaitFor<GameoverScreen>();
                 Assert.Equal(1, Records.GetGamesPlayed(0, true));
                 Press(Buttons.A);
                 Assert.IsType<MainMenuScreen>(Top);
@@ -202,9 +202,8 @@ namespace ShadowShapes.Tests
         [Fact]
         public void BoughtFiveRoundsEndWithLightningRoundsAndAreRecorded()
         {
-            Do(() =>
+            Do(() => Bought(() =>
             {
-                Guide.IsBought = true;
                 try
                 {
                     DeleteRecords();
@@ -267,8 +266,8 @@ namespace ShadowShapes.Tests
                     Assert.Equal(0, Records.TotalGames);
                     Assert.Equal(0, Records.GetItemsEncountered());
                 }
-                finally { Guide.IsBought = false; ResetRecords(); }
-            });
+                finally { ResetRecords(); }
+            }));
         }
 
         /// <summary>
@@ -293,7 +292,7 @@ namespace ShadowShapes.Tests
             {
                 MainMenu();
                 StartMatch(new[] { PlayerIndex.One }, "1 Player + 1 COM", "3 Rounds");
-                var data = Round(out var round);
+                Round(out var round);
                 Press(Buttons.Start);
                 Choose("Continue");
                 Assert.Same(round, WaitFor<CountdownScreen>());
@@ -356,8 +355,8 @@ namespace ShadowShapes.Tests
                 MainMenu();
                 StartMatch(new[] { PlayerIndex.One }, "1 Player + 3 COMs", "3 Rounds");
                 var round = WaitFor<CountdownScreen>();
-                var selection = typeof(CountdownScreen).GetMethod("getAiSelectionOdds", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-                var correctness = typeof(CountdownScreen).GetMethod("getAiCorrectnessOdds", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                var selection = typeof(CountdownScreen).GetMethod("getAiSelectionOdds", Hidden);
+                var correctness = typeof(CountdownScreen).GetMethod("getAiCorrectnessOdds", Hidden);
                 try
                 {
                     float easySooner = (float)selection.Invoke(round, new object[] { 3 }), easyRight = (float)correctness.Invoke(round, new object[] { 1 });

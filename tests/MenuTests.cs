@@ -51,13 +51,11 @@ namespace ShadowShapes.Tests
             Do(() =>
             {
                 var menu = MainMenu();
-                Guide.IsBought = true;
-                try
+                Bought(() =>
                 {
                     Step(0.1);
                     Assert.Equal(new[] { "Play", "Extras", "Options", "Exit to Dashboard", "More Games" }, Entries(menu));
-                }
-                finally { Guide.IsBought = false; }
+                });
             });
         }
 
@@ -207,20 +205,15 @@ namespace ShadowShapes.Tests
         [Fact]
         public void CreditsReplaceMoreGamesWhenBought()
         {
-            Do(() =>
+            Do(() => Bought(() =>
             {
-                Guide.IsBought = true;
-                try
-                {
-                    var extras = Extras();
-                    Assert.Equal("Credits", Entries(extras).Last());
-                    Choose("Credits");
-                    Assert.IsType<CreditScreen>(Top);
-                    Press(Buttons.A);
-                    Assert.Same(extras, Top);
-                }
-                finally { Guide.IsBought = false; }
-            });
+                var extras = Extras();
+                Assert.Equal("Credits", Entries(extras).Last());
+                Choose("Credits");
+                Assert.IsType<CreditScreen>(Top);
+                Press(Buttons.A);
+                Assert.Same(extras, Top);
+            }));
         }
 
         [Fact]
