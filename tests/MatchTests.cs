@@ -292,7 +292,7 @@ namespace ShadowShapes.Tests
             {
                 MainMenu();
                 StartMatch(new[] { PlayerIndex.One }, "1 Player + 1 COM", "3 Rounds");
-                Round(out var round);
+                var data = Round(out var round);
                 Press(Buttons.Start);
                 Choose("Continue");
                 Assert.Same(round, WaitFor<CountdownScreen>());
@@ -302,9 +302,17 @@ namespace ShadowShapes.Tests
                 input.CurrentGamePadStates[0] = new GamePadState();
                 round.HandleInput(input);
                 Step(0.1);
-                WaitFor<PauseMenu>();
-                Choose("How to Play");
+                var pause = WaitFor<PauseMenu>();
+                // The pad's A opens How to Play and reaches no screen beneath the menu.
+                using (var pad = new VirtualPad())
+                {
+                    while (Entries(pause)[Selected(pause)] != "How to Play")
+                        Press(Buttons.DPadDown);
+                    VirtualPad.Frames(2);
+                    pad.Tap(VirtualPad.A);
+                }
                 Assert.IsType<TutorialScreen>(Top);
+                Assert.Equal(default(Buttons), data.CurrentRound.PlayerGuesses[0]);
                 Press(Buttons.B);
                 WaitFor<PauseMenu>();
                 Choose("Continue");
@@ -333,6 +341,10 @@ namespace ShadowShapes.Tests
                 for (int r = 0; r < 3; r++)
                 {
                     Round(out var round);
+                    // A timer that lands exactly on its end resolves the round too.
+                    var timer = Field<CountdownTimer>(round, "CDT");
+                    if (r == 0)
+                        timer.Elapsed = timer.TotalDuration;
                     WaitFor<RevealScreen>();
                     Press(Buttons.A);
                 }

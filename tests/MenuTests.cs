@@ -77,6 +77,11 @@ namespace ShadowShapes.Tests
                 Assert.Equal(0f, TitleScreen.UserMusicSetting);
                 Press(Buttons.LeftShoulder);
                 Assert.Equal(1f, TitleScreen.UserMusicSetting, 3);
+                // Ten steps down from full reach silence; the next wraps to full again.
+                for (int i = 0; i < 10; i++)
+                    Press(Buttons.LeftTrigger);
+                Assert.Equal(0f, TitleScreen.UserMusicSetting);
+                Press(Buttons.LeftTrigger);
                 Press(Buttons.DPadDown);
                 Press(Buttons.LeftTrigger);
                 Press(Buttons.LeftTrigger);
@@ -226,6 +231,9 @@ namespace ShadowShapes.Tests
                     var extras = Extras();
                     Choose("More Games");
                     var ads = Game1.AdComp;
+                    int closed = 0;
+                    System.EventHandler onClose = (sender, e) => closed++;
+                    ads.OnClose += onClose;
                     Step(0.5);
                     Assert.Contains(ads, GameHost.Game.Components);
                     VirtualPad.Frames(2);
@@ -244,13 +252,41 @@ namespace ShadowShapes.Tests
                     Assert.Equal(JalraBex.DisplayState.Detail, ads.DisplayState);
                     pad.Tap(VirtualPad.B);
                     Assert.Equal(JalraBex.DisplayState.Main, ads.DisplayState);
+
+                    // An ad without screenshots keeps its details open on A.
+                    var screens = typeof(JalraBex.UnAd).GetField("Screens", Hidden);
+                    screens.SetValue(ads.Ads[1], new Microsoft.Xna.Framework.Graphics.Texture2D[0]);
+                    pad.Tap(VirtualPad.DPadDown);
+                    pad.Tap(VirtualPad.A);
+                    pad.Tap(VirtualPad.A);
+                    Assert.Equal(JalraBex.DisplayState.Detail, ads.DisplayState);
+                    screens.SetValue(ads.Ads[1], null);
+                    pad.Tap(VirtualPad.B);
+
                     pad.Tap(VirtualPad.B);
                     Assert.DoesNotContain(ads, GameHost.Game.Components);
+                    Assert.Equal(1, closed);
+                    ads.OnClose -= onClose;
                     Step(0.5);
                     Assert.Same(extras, Top);
                     Press(Buttons.DPadUp);
                     Assert.Equal(3, Selected(extras));
                 }
+            });
+        }
+
+        [Fact]
+        public void MessageBoxWrapsAWordWiderThanTheBoxKeepingEveryLetter()
+        {
+            Do(() =>
+            {
+                string word = new string('W', 120);
+                var box = new MessageBoxScreen(word);
+                Manager.AddScreen(box);
+                string wrapped = Field<string>(box, "ModMessage");
+                Manager.RemoveScreen(box);
+                Assert.True(wrapped.Split('\n').Length > 2);
+                Assert.Equal(word, wrapped.Replace("\n", ""));
             });
         }
 

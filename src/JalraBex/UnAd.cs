@@ -151,6 +151,7 @@ namespace JalraBex
 				DisplayState = DisplayState.Main;
 				Enabled = Visible = false;
 				blockFirstInput = true;
+				if (OnClose != null) OnClose(this, EventArgs.Empty);
 				return;
 			}
 			
@@ -194,7 +195,8 @@ namespace JalraBex
 					SsIx = Ads[SelectedIndex].GetScreenCount() > 0 ? 0 : -1;
 					ssNext = ScreenshotTime;
 				}
-				else if (DisplayState == DisplayState.Detail) DisplayState = DisplayState.Screenshots;
+				// An ad with no screenshots (SsIx -1) has no fullscreen view to open.
+				else if (DisplayState == DisplayState.Detail && SsIx >= 0) DisplayState = DisplayState.Screenshots;
 			}
 			else if (inputUp && DisplayState == DisplayState.Main)
 				SelectedIndex = (SelectedIndex == 0) ? Ads.Length - 1 : SelectedIndex - 1;

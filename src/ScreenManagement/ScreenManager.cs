@@ -147,6 +147,9 @@ namespace ScreenManagement
 
             // Loop as long as there are screens waiting to be updated.
             bool coveredByOtherScreen = false;
+            // The top as the frame starts: a screen that adds or removes others while it handles
+            // input keeps the focus for this frame.
+            GameScreen topScreen = TopScreen;
 
             // Screens are processed from the top of the stack down.
             while (screensToUpdate.Count > 0)
@@ -171,11 +174,11 @@ namespace ScreenManagement
 							
 						// Only the top screen takes the focus; screens below it still get input
 						// while the top screen is hidden.
-						otherScreenHasFocus |= TopScreen == screen;
+						otherScreenHasFocus |= topScreen == screen;
 					}
 					// Lower screens are marked as covered only by a non-popup that is the top of
 					// the stack.
-					if (!screen.IsPopup && TopScreen == screen)
+					if (!screen.IsPopup && topScreen == screen)
 						coveredByOtherScreen = true;
 				}
             }
@@ -207,6 +210,7 @@ namespace ScreenManagement
 			if (isLoaded)
 				throw new InvalidOperationException("Don't call LoadContent twice.");
 			isLoaded = true;
+			isUnloaded = false;
 
 			if (sharedPixel == null)
 			{
@@ -231,10 +235,11 @@ namespace ScreenManagement
         /// </summary>
         protected override void UnloadContent()
         {
-			// Guards against unloading twice; screens that later leave through RemoveScreen will
-			// still unload their own content.
+			// Guards against unloading twice. The next LoadContent, after the graphics device is
+			// made again, loads every screen again.
 			if (isUnloaded) return;
 			isUnloaded = true;
+			isLoaded = false;
 
             foreach (GameScreen screen in screens)
                 screen.UnloadContent();

@@ -44,7 +44,7 @@ namespace ShadowShapes
         {
             // A zero Normal faces the camera. Otherwise the quad faces a point 10 units along
             // Normal.
-            Vector3 faceThis = AlwaysFaceCamera ? view.Backward : (Location + Normal * 10);
+            Vector3 faceThis = AlwaysFaceCamera ? Matrix.Invert(view).Translation : (Location + Normal * 10);
             // The quad is scaled in X and Z, stood upright by Correction, spun about Z by
             // Rotation, then placed and turned by the billboard.
             Matrix drawMat = 

@@ -297,7 +297,7 @@ namespace ShadowShapes
             GD.CurrentRound.PlayerGuesses[i] = btn;
             // The pan runs from -0.5 for the first player to +0.5 for the last, so players can
             // tell by ear who answered.
-            tick.Play(1f, -0.5f, (i / (GD.PlayerCount - 1f)) - 0.5f);
+            tick.Play(1f*TitleScreen.UserSoundSetting, -0.5f, (i / (GD.PlayerCount - 1f)) - 0.5f);
             if (i < GD.Humans.Length)
             {
                 Vibrator.Pulse(GD.Humans[i], 0.7f, 1f);
@@ -389,7 +389,7 @@ namespace ShadowShapes
             Vector3 up = ItemWorld.Up;
             Vector3 right = ItemWorld.Right;
             // resolve
-            if (Elapsed > FinishTime)
+            if (Elapsed >= FinishTime)
             {
                 if (!IsExiting)
                 {
@@ -444,6 +444,12 @@ namespace ShadowShapes
             sfi.IsLooped = true;
             cdSong = Owner.Game.Content.Load<Song>("sfx/horror harp");
             base.LoadContent();
+        }
+        public override void UnloadContent()
+        {
+            // The whip loop is made anew for each round's screen.
+            sfi.Dispose();
+            base.UnloadContent();
         }
         public override void Draw(GameTime gameTime)
         {

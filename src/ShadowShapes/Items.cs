@@ -17,7 +17,7 @@ namespace ShadowShapes {
         static readonly Dictionary<string, Item> TrialItems = new Dictionary<string, Item>();
 
         public static void LoadContent(Game g) {
-            XmlReader xml = XmlReader.Create(XmlItemsFile);
+            using XmlReader xml = XmlReader.Create(XmlItemsFile);
             while(xml.Read()) {
                 if(xml.NodeType != XmlNodeType.Element || xml.Name != Item.XmlItemName)
                     continue;

@@ -377,7 +377,7 @@ namespace ShadowShapes
             // the pass parity, so neighbouring blocks overlap on the next pass and colour spreads
             // one pixel further each time.
             Blur(dataFrom, width, passes);
-            Texture2D result = new Texture2D(tex.GraphicsDevice, width, height, tex.LevelCount > 0, tex.Format);
+            Texture2D result = new Texture2D(tex.GraphicsDevice, width, height, tex.LevelCount > 1, tex.Format);
             result.SetData(dataFrom);
             return result;
         }
@@ -428,7 +428,7 @@ namespace ShadowShapes
             for (int i=0; i<meshCount; i++)
             foreach (Effect eff in m.Meshes[i].Effects)
             {
-                BasicEffect be = (BasicEffect)eff;
+                BasicEffect be = eff as BasicEffect;
                 if (be != null) EnableBetterLighting(be, colorMult);
             }
         }
@@ -444,7 +444,7 @@ namespace ShadowShapes
             for (int i = 0; i < meshCount; i++)
                 foreach (Effect eff in m.Meshes[i].Effects)
                 {
-                    BasicEffect be = (BasicEffect)eff;
+                    BasicEffect be = eff as BasicEffect;
                     if (be != null) be.AmbientLightColor = ambientColor;
                 }
         }
@@ -497,7 +497,7 @@ namespace ShadowShapes
             for (int i = 0; i < meshCount; i++)
                 foreach (Effect eff in m.Meshes[i].Effects)
                 {
-                    BasicEffect be = (BasicEffect)eff;
+                    BasicEffect be = eff as BasicEffect;
                     if (be != null)
                     {
                         be.Texture = tex;

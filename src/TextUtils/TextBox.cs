@@ -139,8 +139,9 @@ namespace TextUtils
 
 		/// <summary>
 		/// Fills line with the next wrapped line starting at ix and leaves ix on the break
-		/// position. Breaks go at a newline, at the last whitespace before the width is exceeded,
-		/// or mid-word when no whitespace came first.
+		/// position, or on the last character kept when no break character ends the line. Breaks
+		/// go at a newline, at the last whitespace before the width is exceeded, or mid-word when
+		/// no whitespace came first.
 		/// </summary>
 		static void procNextLine(string src, ref int ix, SpriteFont f, float width, StringBuilder line)
 		{
@@ -189,6 +190,9 @@ namespace TextUtils
 			// Trims the line back to the break position so the characters after it are read again
 			// for the next line.
 			line.Remove(newLen, removeLen);
+			// A mid-word cut or the end of the text keeps the whole line: ix steps back onto its
+			// last character, so the caller's ix++ goes on with the first one not kept.
+			if (removeLen == 0 && newLen > 0) ix--;
 		}
 
 

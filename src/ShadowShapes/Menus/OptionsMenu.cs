@@ -103,10 +103,11 @@ namespace ShadowShapes.Menus
             if(SelectedIndex == 0)
             {
                 // Steps by 0.1. Going below 0 wraps to 1, and going past 1.05 wraps to 0; the 0.05
-                // margin tolerates accumulated float error at 1.0.
+                // margin tolerates accumulated float error at 1.0. Rounding to two decimals keeps the
+                // tenth step down from 1 at 0 rather than just below it.
                 float val = (TitleScreen.UserMusicSetting += SoundDelta * (isForward ? 1 : -1));
                 
-                TitleScreen.UserMusicSetting = val < 0 ? 1 : TitleScreen.UserMusicSetting > 1.05f ? 0 : TitleScreen.UserMusicSetting;
+                TitleScreen.UserMusicSetting = (float)Math.Round(val < 0 ? 1 : TitleScreen.UserMusicSetting > 1.05f ? 0 : TitleScreen.UserMusicSetting, 2);
 
                 if(MediaPlayer.GameHasControl)
                     MediaPlayer.Volume = TitleScreen.UserMusicSetting;
