@@ -342,9 +342,11 @@ namespace ShadowShapes.Tests
                 {
                     Round(out var round);
                     // A timer that lands exactly on its end resolves the round too.
-                    var timer = Field<CountdownTimer>(round, "CDT");
                     if (r == 0)
+                    {
+                        var timer = Field<CountdownTimer>(round, "CDT");
                         timer.Elapsed = timer.TotalDuration;
+                    }
                     WaitFor<RevealScreen>();
                     Press(Buttons.A);
                 }
