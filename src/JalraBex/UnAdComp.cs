@@ -481,13 +481,13 @@ namespace JalraBex
 			if (count < 2) return;
 			string text = (SsIx+1) + " | " + count;
 
-			Vector2 textPos = Font.MeasureString(text) / 2;
+			Vector2 textOrigin = Font.MeasureString(text) / 2;
 			Vector2 centerText = new Vector2(Spb.GraphicsDevice.Viewport.Width/2f, ScreenshotTextY);
 			// Two offset shadow copies, drawn before the highlight, keep the counter readable on
 			// any screenshot.
-			Spb.DrawString(Font, text, centerText + 1.3f*Vector2.One, ScreenshotTextShadow, 0, textPos, FontScaleScreenshot, SpriteEffects.None, 0);
-			Spb.DrawString(Font, text, centerText - 1.3f*Vector2.One, ScreenshotTextShadow, 0, textPos, FontScaleScreenshot, SpriteEffects.None, 0);
-			Spb.DrawString(Font, text, centerText, ScreenshotTextHighlight, 0, textPos, FontScaleScreenshot, SpriteEffects.None, 0);
+			Spb.DrawString(Font, text, centerText + 1.3f*Vector2.One, ScreenshotTextShadow, 0, textOrigin, FontScaleScreenshot, SpriteEffects.None, 0);
+			Spb.DrawString(Font, text, centerText - 1.3f*Vector2.One, ScreenshotTextShadow, 0, textOrigin, FontScaleScreenshot, SpriteEffects.None, 0);
+			Spb.DrawString(Font, text, centerText, ScreenshotTextHighlight, 0, textOrigin, FontScaleScreenshot, SpriteEffects.None, 0);
 		}
 		#endregion
 		#endregion

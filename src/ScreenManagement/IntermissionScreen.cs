@@ -7,13 +7,13 @@ using Microsoft.Xna.Framework.Input;
 
 namespace ScreenManagement
 {
-    class foo
+    class CameraScreens
     {
         /// <summary>
         /// Moves the camera from start to end over CamTransitionTime, then replaces itself with
         /// NextScreen.
         /// </summary>
-        private class CameraaTransitionScreen : GameScreen
+        private class CameraTransitionScreen : GameScreen
         {
 
             public static GameScreen PauseScreen;
@@ -25,7 +25,7 @@ namespace ScreenManagement
 
             public readonly Vector3 CamStart, CamEnd, LookStart, LookEnd;
 
-            private readonly Action<CameraaTransitionScreen> camUpdate;
+            private readonly Action<CameraTransitionScreen> camUpdate;
 
             /// <summary>
             /// Fraction of the move advanced per update, assuming 60 updates a second; e.g. 2 s
@@ -36,7 +36,7 @@ namespace ScreenManagement
 
             float camTransition;
 
-            public CameraaTransitionScreen(Action<CameraaTransitionScreen> camUpdateAction, GameScreen nextScreen, Vector3 camStart,
+            public CameraTransitionScreen(Action<CameraTransitionScreen> camUpdateAction, GameScreen nextScreen, Vector3 camStart,
                 Vector3 camEnd, Vector3 lookStart, Vector3 lookEnd, TimeSpan transitionTime, bool pauseAllowed)
             {
 

@@ -12,30 +12,28 @@ namespace ScreenManagement {
         public ScrollingMenuEntry(string text):base(text) {}
 
         public float GetAlpha(MenuScreen screen) {
-            float alpha, fadeWindow;
-            var saf = screen as ScrollingMenuScreen;
+            float viewHeight, alpha;
+            var scrollingScreen = screen as ScrollingMenuScreen;
 
-            // Despite the name, alpha holds the viewport height here; the real opacity builds up
-            // in fadeWindow.
-            alpha = screen.Owner.GraphicsDevice.Viewport.Height;
+            viewHeight = screen.Owner.GraphicsDevice.Viewport.Height;
 
-            fadeWindow = screen.TransitionAlpha * screen.TransitionAlpha; // Quadratic falloff for nicer animation
+            alpha = screen.TransitionAlpha * screen.TransitionAlpha; // Quadratic falloff for nicer animation
 
             // Entries above three quarters of the title height or past the bottom edge are fully
             // hidden.
-            if ((Position.Y < 0.75f * screen.TitleHeight) || (Position.Y >= alpha)) { // Off the top or below the screen
-                fadeWindow *= 0;
+            if ((Position.Y < 0.75f * screen.TitleHeight) || (Position.Y >= viewHeight)) { // Off the top or below the screen
+                alpha *= 0;
             } else if (Position.Y < screen.TitleHeight) {
                 // Fade-in window from 3/4 to 1 of TitleHeight
-                fadeWindow *= (Position.Y - 0.75f * screen.TitleHeight) / (0.25f * screen.TitleHeight);
-            } else if (saf != null && (Position.Y > alpha - saf.BottomMargin)) {
+                alpha *= (Position.Y - 0.75f * screen.TitleHeight) / (0.25f * screen.TitleHeight);
+            } else if (scrollingScreen != null && (Position.Y > viewHeight - scrollingScreen.BottomMargin)) {
                 // Linear fade across the bottom margin, only on a ScrollingMenuScreen: with a
                 // margin of 100 on a 720-high viewport, an entry at y=670 gets half of the
                 // transition opacity.
-                fadeWindow *= 1 - (Position.Y - (alpha - saf.BottomMargin)) / saf.BottomMargin;
+                alpha *= 1 - (Position.Y - (viewHeight - scrollingScreen.BottomMargin)) / scrollingScreen.BottomMargin;
             }
 
-            return fadeWindow;
+            return alpha;
         }
 
         public override void Draw(MenuScreen screen, bool isSelected, GameTime gameTime) {

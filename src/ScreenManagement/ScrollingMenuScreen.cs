@@ -117,9 +117,9 @@ namespace ScreenManagement {
             float ypos;
             // The selected entry's offset is proportional to its index: the first sits at the
             // title, the last at the end of the scroll range.
-            var idx = totalHeight * SelectedIndex / (MenuEntries.Count - 1);
+            var selectedOffset = totalHeight * SelectedIndex / (MenuEntries.Count - 1);
             // locate center
-            ypos = idx + TitleHeight;
+            ypos = selectedOffset + TitleHeight;
 
             // Entries above the selection are stacked upward from it, each offset by its own
             // height.
@@ -133,7 +133,7 @@ namespace ScreenManagement {
             }
 
             // Include selected index
-            ypos = idx + TitleHeight;
+            ypos = selectedOffset + TitleHeight;
             for (j = SelectedIndex; j < MenuEntries.Count; ypos += MenuEntries[j].GetHeight(this), j++) {
                 MenuEntry menuEntry = MenuEntries[j];
                 var posX = (viewWidth - menuEntry.GetWidth(this)) / 2;

@@ -320,9 +320,9 @@ namespace ShadowShapes
         {
             // Only the frame on which the Guide opens pushes a pause menu. While the Guide stays
             // open, the frame returns early every time.
-            bool b = !lastGuide && Guide.IsVisible;
+            bool guideOpened = !lastGuide && Guide.IsVisible;
             lastGuide = Guide.IsVisible;
-            if (b)
+            if (guideOpened)
             {
                 paused = true;
                 if(!coveredByOtherScreen)
@@ -481,21 +481,21 @@ namespace ShadowShapes
                 Owner.SpriteBatch.End();
             }
             drawTrgA = !drawTrgA;
-            float i = 0f;
+            float choicesAlpha = 0f;
             // The choices fade in during the second before the prep reaches 2 seconds.
             if (PrepTimer.Seconds == 2)
             {
-                i = MathHelper.Clamp((float)PrepTimer.Milliseconds / 1000f, 0f, 1f);
+                choicesAlpha = MathHelper.Clamp((float)PrepTimer.Milliseconds / 1000f, 0f, 1f);
             }
             else if (PrepTimer.Seconds > 2)
             {
-                i = 1f;
+                choicesAlpha = 1f;
             }
             if(CurtainBoxHack)
             {
                 return;
             }
-            DrawHelper.DrawItemChoices(Owner.SpriteBatch, GD.CurrentRound.Choices, -1, i, Vector2.Zero);
+            DrawHelper.DrawItemChoices(Owner.SpriteBatch, GD.CurrentRound.Choices, -1, choicesAlpha, Vector2.Zero);
             drawGameInfo(gameTime);
             base.Draw(gameTime);
         }

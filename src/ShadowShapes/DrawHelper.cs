@@ -134,7 +134,7 @@ namespace ShadowShapes {
 			var scale = Vector2.Lerp(Vector2.One, new Vector2(.22f, 1), openPos);
 			// The right half is flipped and anchored at its right edge, which is placed at x =
 			// 1280, so it mirrors the left half.
-			var centera = curtainTex.GetCenter() * new Vector2(2, 0);
+			var rightEdge = curtainTex.GetCenter() * new Vector2(2, 0);
 			// The override is used for a single draw only. The flag resets itself, so it has to be
 			// set again before every call that needs it.
 			if (CurtainBoxHack) {
@@ -145,7 +145,7 @@ namespace ShadowShapes {
 			sb.Draw(curtainTex, offset, null, Color.White, 0,
 					Vector2.Zero, scale, SpriteEffects.None, 0f);
 			sb.Draw(curtainTex, 1280 * Vector2.UnitX - offset, null, Color.White, 0,
-					centera, scale, SpriteEffects.FlipHorizontally, 0f);
+					rightEdge, scale, SpriteEffects.FlipHorizontally, 0f);
 		}
 
 		public static void DrawTimer(SpriteBatch sb, CountdownTimer cdt, int[] playerScores) {
@@ -241,7 +241,7 @@ namespace ShadowShapes {
 			sb.DrawString(font, twomsg, LineStart + dest, Color.Gold, 0,
 					font.GetCenter(twomsg) * off, 1, SpriteEffects.None, 0f);
 
-			string ix0 = "1";
+			string roundLabel = "1";
 			sb.DrawString(font, "Round", LineStart - (sz + font.LineSpacing * .4f) * Vector2.UnitY + Vector2.One * 2, Color.Black, 0,
 					font.GetCenter("Round"), 1, SpriteEffects.None, 0f);
 			sb.DrawString(font, "Round", LineStart - (sz + font.LineSpacing * .4f) * Vector2.UnitY - Vector2.One * 2, Color.Black, 0,
@@ -249,28 +249,28 @@ namespace ShadowShapes {
 			sb.DrawString(font, "Round", LineStart - (sz + font.LineSpacing * .4f) * Vector2.UnitY, Color.White, 0,
 					font.GetCenter("Round"), 1, SpriteEffects.None, 0f);
 			start = LineStart;
-			string ixlast = "" + normalCt;
+			string lastRoundLabel = "" + normalCt;
 			// Labels are drawn at 1, 5, 10, 15 and so on. The label for i sits at stop i - 1, so
 			// it matches a 1-based round number.
 			for (int i = 0; i < normalCt; ) {
-				sb.DrawString(font, ix0, start + Vector2.UnitX * sz * 1.15f + Vector2.One, Color.Black, 0,
-						font.GetCenter(ix0) * Vector2.UnitY, i == 0 ? 1.1f : .7f, SpriteEffects.None, 0f);
-				sb.DrawString(font, ix0, start + Vector2.UnitX * sz * 1.15f - Vector2.One, Color.Black, 0,
-						font.GetCenter(ix0) * Vector2.UnitY, i == 0 ? 1.1f : .7f, SpriteEffects.None, 0f);
-				sb.DrawString(font, ix0, start + Vector2.UnitX * sz * 1.15f, Color.White, 0,
-						font.GetCenter(ix0) * Vector2.UnitY, i == 0 ? 1.1f : .7f, SpriteEffects.None, 0f);
+				sb.DrawString(font, roundLabel, start + Vector2.UnitX * sz * 1.15f + Vector2.One, Color.Black, 0,
+						font.GetCenter(roundLabel) * Vector2.UnitY, i == 0 ? 1.1f : .7f, SpriteEffects.None, 0f);
+				sb.DrawString(font, roundLabel, start + Vector2.UnitX * sz * 1.15f - Vector2.One, Color.Black, 0,
+						font.GetCenter(roundLabel) * Vector2.UnitY, i == 0 ? 1.1f : .7f, SpriteEffects.None, 0f);
+				sb.DrawString(font, roundLabel, start + Vector2.UnitX * sz * 1.15f, Color.White, 0,
+						font.GetCenter(roundLabel) * Vector2.UnitY, i == 0 ? 1.1f : .7f, SpriteEffects.None, 0f);
 				i += 5;
-				ix0 = "" + i;
+				roundLabel = "" + i;
 				start = LineStart + diff * (i-1);
 			}
 			// The final round number is always drawn at the bottom, even when it is also a
 			// multiple of 5.
-			sb.DrawString(font, ixlast, LineStart + new Vector2(sz * 1.15f, LineLength) + Vector2.One, Color.Black, 0,
-					font.GetCenter(ixlast) * Vector2.UnitY, 1.1f, SpriteEffects.None, 0f);
-			sb.DrawString(font, ixlast, LineStart + new Vector2(sz * 1.15f, LineLength) - Vector2.One, Color.Black, 0,
-					font.GetCenter(ixlast) * Vector2.UnitY, 1.1f, SpriteEffects.None, 0f);
-			sb.DrawString(font, ixlast, LineStart + new Vector2(sz * 1.15f, LineLength), Color.White, 0,
-					font.GetCenter(ixlast) * Vector2.UnitY, 1.1f, SpriteEffects.None, 0f);
+			sb.DrawString(font, lastRoundLabel, LineStart + new Vector2(sz * 1.15f, LineLength) + Vector2.One, Color.Black, 0,
+					font.GetCenter(lastRoundLabel) * Vector2.UnitY, 1.1f, SpriteEffects.None, 0f);
+			sb.DrawString(font, lastRoundLabel, LineStart + new Vector2(sz * 1.15f, LineLength) - Vector2.One, Color.Black, 0,
+					font.GetCenter(lastRoundLabel) * Vector2.UnitY, 1.1f, SpriteEffects.None, 0f);
+			sb.DrawString(font, lastRoundLabel, LineStart + new Vector2(sz * 1.15f, LineLength), Color.White, 0,
+					font.GetCenter(lastRoundLabel) * Vector2.UnitY, 1.1f, SpriteEffects.None, 0f);
 		}
 
 		public static void DrawPlayerData(SpriteBatch sb, int plIx, int plCount,
@@ -342,7 +342,7 @@ namespace ShadowShapes {
 		}
 
 		private static void DrawChoice3D(Item[] choices, int i, float hide, Vector2 tilt, bool highlight) {
-			Quaternion rot2 = new Quaternion(new Vector3(0, tilt.Y, tilt.X), 1);
+			Quaternion tiltRotation = new Quaternion(new Vector3(0, tilt.Y, tilt.X), 1);
 			// This quadrant layout must agree with DrawChoice2D. Indices below 2 go to the right,
 			// and odd indices go to the bottom.
 			Vector3 pos = new Vector3(i < 2 ? 1 : -1, i % 2 == 1 ? -1 : 1, 0);
@@ -354,10 +354,10 @@ namespace ShadowShapes {
 			// The unit quadrant offsets are scaled to world units so each model lands over its 2D
 			// box.
 			pos *= new Vector3((float) ChoiceRect.Center.X / 205, -(float) ChoiceRect.Center.Y / 329, 1);
-			var first = Matrix.CreateTranslation(Vector3.UnitY * .3f);
-			var second = Matrix.CreateFromQuaternion(rot2);
-			var rot = Matrix.CreateScale(scale) * second * Matrix.CreateRotationX(.22f) * Matrix.CreateTranslation(pos);
-			choice.Model.Draw(choice.CreateWorld() * rot, LookAtZ * first, Proj45);
+			var viewLift = Matrix.CreateTranslation(Vector3.UnitY * .3f);
+			var tiltMatrix = Matrix.CreateFromQuaternion(tiltRotation);
+			var placement = Matrix.CreateScale(scale) * tiltMatrix * Matrix.CreateRotationX(.22f) * Matrix.CreateTranslation(pos);
+			choice.Model.Draw(choice.CreateWorld() * placement, LookAtZ * viewLift, Proj45);
 		}
 	}
 }

@@ -21,12 +21,12 @@ namespace ShadowShapes {
             while(xml.Read()) {
                 if(xml.NodeType != XmlNodeType.Element || xml.Name != Item.XmlItemName)
                     continue;
-                var z = new Item(g, xml);
+                var item = new Item(g, xml);
                 // Dictionary.Add throws on a duplicate name, so every item name in the file has to
                 // be unique.
-                ItemList.Add(z.Name, z);
-                if (z.InTrial) {
-                    TrialItems.Add(z.Name, z);
+                ItemList.Add(item.Name, item);
+                if (item.InTrial) {
+                    TrialItems.Add(item.Name, item);
                 }
             }
             // Fewer than four items in either set is rejected at load, as the messages say
@@ -46,9 +46,9 @@ namespace ShadowShapes {
         }
 
         public static Item SelectNextItem() {
-            var d = Guide.IsTrialMode ? TrialItems : ItemList;
-            var z = Utils.RandomSelection(d.Keys);
-            return d[z];
+            var pool = Guide.IsTrialMode ? TrialItems : ItemList;
+            var name = Utils.RandomSelection(pool.Keys);
+            return pool[name];
         }
 
         public static List<string> GetAllItems() {

@@ -25,7 +25,7 @@ namespace ShadowShapes
         {
             Color origColor = SelectedColor;
             Vector2 shadowOffset = Vector2.One * 6f * selectionFade;
-            Vector2 origin = Position;
+            Vector2 origPosition = Position;
 
             selectionFade = Math.Max(selectionFade, .01f);
             // The shadow alpha is the square of the fade, so at 0.5 fade it is a quarter strength.
@@ -37,16 +37,16 @@ namespace ShadowShapes
             Position -= 2 * shadowOffset;
             base.Draw(screen, isSelected, gameTime);
 
-            Position = origin + shadowOffset * Utils.InvertY2;
+            Position = origPosition + shadowOffset * Utils.InvertY2;
             base.Draw(screen, isSelected, gameTime);
 
-            Position = origin - shadowOffset * Utils.InvertY2;
+            Position = origPosition - shadowOffset * Utils.InvertY2;
             base.Draw(screen, isSelected, gameTime);
 
             // The original color is restored before the last draw, so the real text lands on top
             // of the four shadow copies.
             SelectedColor = origColor;
-            Position = origin;
+            Position = origPosition;
             base.Draw(screen, isSelected, gameTime);
         }
     }

@@ -128,12 +128,12 @@ namespace ShadowShapes
         {
             // IsExiting is read before the base call so the wait screen is added only on the frame
             // the exit starts.
-            bool was = IsExiting;
+            bool wasExiting = IsExiting;
 
             base.HandleInput(input);
 
             //we want to use the transition off time, but want it to to be the preferred screen:
-            if (IsExiting && !was && TransitionOffTime > TimeSpan.Zero)
+            if (IsExiting && !wasExiting && TransitionOffTime > TimeSpan.Zero)
                 Owner.AddScreen(new WaitForTransitionScreen(this, null), null);
         }
 

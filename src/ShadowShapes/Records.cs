@@ -53,9 +53,9 @@ namespace ShadowShapes
             get
             {
                 int total = 0;
-                int tmp = RoundsMenuScreen.MaxRoundLengths;
-                for (int i = 0; i < 2 * tmp; ++i)
-                    total += GamesPlayed[i / tmp, i % tmp];
+                int lengths = RoundsMenuScreen.MaxRoundLengths;
+                for (int i = 0; i < 2 * lengths; ++i)
+                    total += GamesPlayed[i / lengths, i % lengths];
 
                 return total;
             }

@@ -284,14 +284,14 @@ namespace ShadowShapes
 			SpriteFont lg = DrawHelper.Fonts[(int)DrawHelper.FONT_LABEL.XL];
 			Vector2 nameLocation = new Vector2(640, 100);
 			// Squaring the alpha makes the name grow and fade in more slowly at the start.
-			float k = TransitionAlpha * TransitionAlpha;
+			float nameScale = TransitionAlpha * TransitionAlpha;
 
 			Owner.SpriteBatch.DrawString(lg, CurItem.Name,
-				nameLocation + Vector2.UnitY * k * 5.3f,
+				nameLocation + Vector2.UnitY * nameScale * 5.3f,
 				Color.White, 0f, Utils.GetCenter(lg, CurItem.Name),
-				k, SpriteEffects.None, 0f);
+				nameScale, SpriteEffects.None, 0f);
 			Owner.SpriteBatch.DrawString(lg, CurItem.Name, nameLocation, Color.Black,
-				0f, Utils.GetCenter(lg, CurItem.Name), k, SpriteEffects.None, 0f);
+				0f, Utils.GetCenter(lg, CurItem.Name), nameScale, SpriteEffects.None, 0f);
 			DrawHelper.DrawCurtain(Owner.SpriteBatch, 1-TransitionPosition);
 		}
 
@@ -304,9 +304,9 @@ namespace ShadowShapes
 				{
 					// The popup fades in over the first third of a second and rises 124 pixels,
 					// reaching full height once a third of the timer is left.
-					float scale = (float)ScoreTimers[ix].TotalSeconds,
-					opacity = Math.Min(1f, 3f * (ScoreTimeF - scale)),
-					moveDist = Math.Min(1f, scale * 3f / ScoreTimeF);
+					float timeLeft = (float)ScoreTimers[ix].TotalSeconds,
+					opacity = Math.Min(1f, 3f * (ScoreTimeF - timeLeft)),
+					moveDist = Math.Min(1f, timeLeft * 3f / ScoreTimeF);
 					string text = "" + ScoreDelta[ix];
 					Vector2 location = DrawHelper.PlayerLocations[GD.PlayerCount - 1][ix]
 						- Vector2.UnitY * 124f * moveDist;

@@ -27,15 +27,15 @@ namespace ShadowShapes
             Choices = choices;
             // The correct item is found by ==, and its position picks the button (0 A, 1 B, 2 X, 3
             // Y). A match past index 3 throws in GetButtonByIndex, and an empty array throws here.
-            int key = 0;
-            for (; key < choices.Length; key++)
+            int index = 0;
+            for (; index < choices.Length; index++)
             {
-                if (item == choices[key]) break;
+                if (item == choices[index]) break;
             }
-            if (key >= choices.Length)
+            if (index >= choices.Length)
                 throw new ArgumentException("choices didn't contain correct item! " + item + " in ");
 
-            CorrectButton = GameData.GetButtonByIndex(key);
+            CorrectButton = GameData.GetButtonByIndex(index);
 
             PlayerGuesses = new Buttons[playerCount];
             TimeToGuess = new TimeSpan[playerCount];
@@ -141,9 +141,9 @@ namespace ShadowShapes
             return name;
         }
 
-        public bool IsItemAlreadyUsed(Item ret)
+        public bool IsItemAlreadyUsed(Item item)
         {
-            return UsedItems.ContainsKey(ret);
+            return UsedItems.ContainsKey(item);
         }
 
         #region Get/From Key/Button

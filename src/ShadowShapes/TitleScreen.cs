@@ -275,12 +275,12 @@ namespace ShadowShapes
 				using (IsolatedStorageFile iso = Utils.GetIso())
 					if (iso.FileExists(SettingsFile))
 						using (IsolatedStorageFileStream fileStream = iso.OpenFile(SettingsFile, FileMode.Open))
-						using (BinaryReader writer = new BinaryReader(fileStream))
+						using (BinaryReader reader = new BinaryReader(fileStream))
 						{
 							// Volumes are clamped to 0..1 and difficulty is taken as is.
-							UserMusicSetting = MathHelper.Clamp(writer.ReadSingle(), 0f, 1f);
-							UserSoundSetting = MathHelper.Clamp(writer.ReadSingle(), 0f, 1f);
-							DifficultySetting = writer.ReadByte();
+							UserMusicSetting = MathHelper.Clamp(reader.ReadSingle(), 0f, 1f);
+							UserSoundSetting = MathHelper.Clamp(reader.ReadSingle(), 0f, 1f);
+							DifficultySetting = reader.ReadByte();
 						}
 			}
 			catch { }

@@ -177,11 +177,11 @@ namespace ShadowShapes
         public static Vector2 GetCenter(this Texture2D t2d)
         {
             if (t2d == null) throw new ArgumentNullException("t2d is null");
-            Vector2 size;
-            if (CachedCenters.TryGetValue(t2d, out size)) return size;
-            size = new Vector2(t2d.Width, t2d.Height) * .5f;
-            CachedCenters.Add(t2d, size);
-            return size;
+            Vector2 center;
+            if (CachedCenters.TryGetValue(t2d, out center)) return center;
+            center = new Vector2(t2d.Width, t2d.Height) * .5f;
+            CachedCenters.Add(t2d, center);
+            return center;
         }
 
         /// <summary>
@@ -369,16 +369,16 @@ namespace ShadowShapes
             // Centres the source inside the padded buffer. For example, 16 - 10 = 6 gives an
             // offset of 3, and 16 - 11 = 5 gives 2.
             int offsX = (width - tex.Width) / 2, offsY = (height - tex.Height) / 2;
-            Color[] dataFrom = new Color[width * height];
-            Color[] dataTo = new Color[tex.Width * tex.Height];
-            tex.GetData(dataTo);
-            for (int y = 0; y < tex.Height; y++) for (int x = 0; x < tex.Width; x++) dataFrom[(y + offsY) * width + offsX + x] = dataTo[x + y * tex.Width];
+            Color[] padded = new Color[width * height];
+            Color[] source = new Color[tex.Width * tex.Height];
+            tex.GetData(source);
+            for (int y = 0; y < tex.Height; y++) for (int x = 0; x < tex.Width; x++) padded[(y + offsY) * width + offsX + x] = source[x + y * tex.Width];
             // Each pass averages disjoint 2x2 blocks, and the starting row and column swap with
             // the pass parity, so neighbouring blocks overlap on the next pass and colour spreads
             // one pixel further each time.
-            Blur(dataFrom, width, passes);
+            Blur(padded, width, passes);
             Texture2D result = new Texture2D(tex.GraphicsDevice, width, height, tex.LevelCount > 1, tex.Format);
-            result.SetData(dataFrom);
+            result.SetData(padded);
             return result;
         }
 
@@ -392,16 +392,16 @@ namespace ShadowShapes
             int numR = c.Length / rowWidth;
             for (int p = 0; p < passes; p++)
                 for (int r = p % 2; r < numR - 1; r += 2)
-                    for (int ny = 1 - p % 2; ny < numC - 1; ny += 2)
+                    for (int col = 1 - p % 2; col < numC - 1; col += 2)
                     {
                         // Averaging the two diagonals and then averaging the results gives every
                         // pixel of the block the mean of its four colours.
-                        Color ceil = Color.Lerp(c[r * numC + ny], c[(r + 1) * numC + ny + 1], 0.5f);
-                        Color vers = Color.Lerp(c[r * numC + ny + 1], c[(r + 1) * numC + ny], 0.5f);
-                        Color cross = Color.Lerp(ceil, vers, 0.5f);
+                        Color diagonal = Color.Lerp(c[r * numC + col], c[(r + 1) * numC + col + 1], 0.5f);
+                        Color antiDiagonal = Color.Lerp(c[r * numC + col + 1], c[(r + 1) * numC + col], 0.5f);
+                        Color cross = Color.Lerp(diagonal, antiDiagonal, 0.5f);
                         // All four pixels are written in place, so later blocks in the same pass
                         // read values already blurred.
-                        c[r * numC + ny] = c[r * numC + ny + 1] = c[(r + 1) * numC + ny] = c[(r + 1) * numC + ny + 1] = cross;
+                        c[r * numC + col] = c[r * numC + col + 1] = c[(r + 1) * numC + col] = c[(r + 1) * numC + col + 1] = cross;
                     }
         }
 

@@ -37,22 +37,22 @@ namespace ShadowShapes.Menus
 
             Humans = players;
 
-            int g = 0;
+            int joined = 0;
 
             foreach (bool isHuman in players)
                 if (isHuman)
-                    g++;
+                    joined++;
 
             // Four humans fill every seat, so this menu cannot be used.
-            if (g >= 4)
+            if (joined >= 4)
                 throw new System.ArgumentException("Max player limit reached, call StartRoundSelect instead.");
 
             // Starts at two players in total so a single human always gets at least one COM; e.g.
             // 1 human gives "+ 1 COM", "+ 2 COMs", "+ 3 COMs".
-            for (int i = System.Math.Max(g, 2); i <= 4; i++)
-                MenuEntries.Add(new MEntry(g + " Player" + (g!=1?"s":"")+(i != g ? " + " + (i - g) + (i != g+1 ? " COMs" : " COM") : " Only")) );
+            for (int i = System.Math.Max(joined, 2); i <= 4; i++)
+                MenuEntries.Add(new MEntry(joined + " Player" + (joined!=1?"s":"")+(i != joined ? " + " + (i - joined) + (i != joined+1 ? " COMs" : " COM") : " Only")) );
 
-            HumanCount = g;
+            HumanCount = joined;
         }
 
 

@@ -38,32 +38,32 @@ namespace ShadowShapes.Menus {
 
         public override void Draw(GameTime gameTime) {
 
-            // a maps TransitionAlpha 0..1 onto -1..1. Text (oa) shows only in the second half, and
-            // the curtain (z) is 1 at both ends and 0 at the midpoint.
-            float a = (2 * (TransitionAlpha - 0.5f)), z = Math.Abs(a), oa = Math.Max(0, a);
+            // a maps TransitionAlpha 0..1 onto -1..1. The text shows only in the second half, and
+            // the curtain is 1 at both ends and 0 at the midpoint.
+            float a = (2 * (TransitionAlpha - 0.5f)), curtain = Math.Abs(a), textAlpha = Math.Max(0, a);
 
             Owner.SpriteBatch.Begin();
             string head = "Games Played";
             Owner.SpriteBatch.DrawString(DrawHelper.Fonts[5], head,
                                          new Vector2(640, 140),
-                                         Color.White * oa,
+                                         Color.White * textAlpha,
                                          0f,
                                          Utils.GetCenter(DrawHelper.Fonts[5], head),
                                          1f,
                                          SpriteEffects.None,
                                          0f);
 
-            drawHeaders(oa);
+            drawHeaders(textAlpha);
 
             // Rows 0 to 5 keep their index even when an earlier row is locked, so a locked length
             // leaves a gap.
             for (int i = 0; i < 6; i++) {
                 if (Records.UnlockedRoundIndex(i)) {
-                    drawInfo(i, oa);
+                    drawInfo(i, textAlpha);
                 }
             }
 
-            DrawHelper.DrawCurtain(Owner.SpriteBatch, z);
+            DrawHelper.DrawCurtain(Owner.SpriteBatch, curtain);
             Owner.SpriteBatch.End();
 
             base.Draw(gameTime);
@@ -80,7 +80,7 @@ namespace ShadowShapes.Menus {
         }
 
         private void drawInfo(int row, float a) {
-            string rlength = RoundsMenuScreen.RoundLengths[row] + " Rounds", rvedge = "" + Records.GetGamesPlayed(row, true), rhedge = "" + Records.GetGamesPlayed(row, false);
+            string rlength = RoundsMenuScreen.RoundLengths[row] + " Rounds", easyCount = "" + Records.GetGamesPlayed(row, true), hardCount = "" + Records.GetGamesPlayed(row, false);
             SpriteFont font = DrawHelper.Fonts[3];
 
             // Offset below the header: the header line spacing minus 12, then one step per row of
@@ -88,8 +88,8 @@ namespace ShadowShapes.Menus {
             var rowPos = Vector2.UnitY * (DrawHelper.Fonts[4].LineSpacing - 12 + row * (font.LineSpacing - 8));
 
             Owner.SpriteBatch.DrawString(font, rlength, LeftColPos + rowPos, Color.White * a, 0f, Utils.GetCenter(font, rlength) * AlignLeft, 1f, SpriteEffects.None, 0f);
-            Owner.SpriteBatch.DrawString(font, rvedge, EasyColPos + rowPos, Color.White * a, 0f, Utils.GetCenter(font, rvedge) * AlignRight, 1f, SpriteEffects.None, 0f);
-            Owner.SpriteBatch.DrawString(font, rhedge, HardColPos + rowPos, Color.White * a, 0f, Utils.GetCenter(font, rhedge) * AlignRight, 1f, SpriteEffects.None, 0f);
+            Owner.SpriteBatch.DrawString(font, easyCount, EasyColPos + rowPos, Color.White * a, 0f, Utils.GetCenter(font, easyCount) * AlignRight, 1f, SpriteEffects.None, 0f);
+            Owner.SpriteBatch.DrawString(font, hardCount, HardColPos + rowPos, Color.White * a, 0f, Utils.GetCenter(font, hardCount) * AlignRight, 1f, SpriteEffects.None, 0f);
         }
     }
 }

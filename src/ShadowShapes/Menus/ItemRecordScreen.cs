@@ -37,11 +37,11 @@ namespace ShadowShapes.Menus {
 
             // The total is the number of keys in ItemsEncountered, not the number of items
             // returned by GetAllItems.
-            int picked = Records.ItemsEncountered.Count;
+            int total = Records.ItemsEncountered.Count;
 
-            ItemMsg = ("Items Picked:\n" + Records.GetItemsGuessedCorrect() + " of " + picked);
+            ItemMsg = ("Items Picked:\n" + Records.GetItemsGuessedCorrect() + " of " + total);
 
-            ItemMsg2 = ("Items Seen:\n" + Records.GetItemsEncountered() + " of " + picked);
+            ItemMsg2 = ("Items Seen:\n" + Records.GetItemsEncountered() + " of " + total);
         }
 
         protected override void UpdateMenuEntryLocations() {
@@ -87,7 +87,7 @@ namespace ShadowShapes.Menus {
         public override void Draw(GameTime gameTime) {
             // Nothing is drawn here during the first half of a transition.
             if (TransitionAlpha > 0.5f) {
-                bool trial = false;
+                bool unseen = false;
 
                 // Unseen entries show placeholder text, so the lookup can yield null, which leads
                 // to the "?" path.
@@ -112,14 +112,14 @@ namespace ShadowShapes.Menus {
                     // The sine of time swings the model back and forth by up to one radian.
                     selectedItem.Model.Draw(selectedItem.CreateWorld() * Matrix.CreateRotationY((float) Math.Sin(gameTime.TotalGameTime.TotalSeconds)), DrawHelper.LookAtZ, DrawHelper.Proj45);
                 } else {
-                    trial = true;
+                    unseen = true;
                 }
 
                 SpriteFont font = DrawHelper.Fonts[3];
 
                 Owner.SpriteBatch.Begin();
 
-                if (trial) {
+                if (unseen) {
                     Owner.SpriteBatch.DrawString(DrawHelper.Fonts[8],
                                                  "?",
                                                  Utils.GetCenter(Owner.GraphicsDevice.Viewport),

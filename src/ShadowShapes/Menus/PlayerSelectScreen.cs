@@ -40,16 +40,16 @@ namespace ShadowShapes.Menus
             // The gap spaces the four slots evenly with matching side margins. With a centre of
             // 222, (1280 - 444) / 3 = 278 px.
             int gap = (1280 - 2 * PlayerSlotRect.Center.X) / 3;
-            var Temp = PlayerSlotRect;
+            var slot = PlayerSlotRect;
 
             for(int i = 0; i < 4; i++)
             {
-                this.PlayerRects[i] = Temp;
+                this.PlayerRects[i] = slot;
                 // This is a placeholder; Update replaces it every frame with the live controller
                 // name.
                 this.ControllerNames[i] = "Controller " + (PlayerIndex) i;
 
-                Temp.X += gap;
+                slot.X += gap;
             }
 
             this.TransitionOnTime = Utils.OneSecond;
@@ -160,20 +160,20 @@ namespace ShadowShapes.Menus
             {
                 // Maps TransitionAlpha from the range 0.5..1 onto 0..1. The message uses its
                 // square, so it fades in later than the title.
-                var temp = 2 * (this.TransitionAlpha - 0.5f);
+                var fade = 2 * (this.TransitionAlpha - 0.5f);
                 var offset = new Vector2(0, 0);
                 
-                Owner.SpriteBatch.DrawString(DrawHelper.Fonts[5], Title, TitlePos + offset + Vector2.UnitY * 4, invCol * 0.8f * temp, 0, Utils.GetCenter(DrawHelper.Fonts[5], Title), 1, SpriteEffects.None, 0);
-                Owner.SpriteBatch.DrawString(DrawHelper.Fonts[5], Title, TitlePos + offset, col * temp, 0, Utils.GetCenter(DrawHelper.Fonts[5], Title), 1, SpriteEffects.None, 0);
-                Owner.SpriteBatch.DrawString(DrawHelper.Fonts[3], Message, center + offset + Vector2.One * 2.4f, invCol * 0.6f * (temp * temp), 0, Utils.GetCenter(DrawHelper.Fonts[3], Message), 1, SpriteEffects.None, 0);
-                Owner.SpriteBatch.DrawString(DrawHelper.Fonts[3], Message, center + offset - Vector2.One * 2.4f, invCol * 0.6f * (temp * temp), 0, Utils.GetCenter(DrawHelper.Fonts[3], Message), 1, SpriteEffects.None, 0);
-                Owner.SpriteBatch.DrawString(DrawHelper.Fonts[3], Message, center + offset, col * (temp * temp), 0, Utils.GetCenter(DrawHelper.Fonts[3], Message), 1, SpriteEffects.None, 0);
+                Owner.SpriteBatch.DrawString(DrawHelper.Fonts[5], Title, TitlePos + offset + Vector2.UnitY * 4, invCol * 0.8f * fade, 0, Utils.GetCenter(DrawHelper.Fonts[5], Title), 1, SpriteEffects.None, 0);
+                Owner.SpriteBatch.DrawString(DrawHelper.Fonts[5], Title, TitlePos + offset, col * fade, 0, Utils.GetCenter(DrawHelper.Fonts[5], Title), 1, SpriteEffects.None, 0);
+                Owner.SpriteBatch.DrawString(DrawHelper.Fonts[3], Message, center + offset + Vector2.One * 2.4f, invCol * 0.6f * (fade * fade), 0, Utils.GetCenter(DrawHelper.Fonts[3], Message), 1, SpriteEffects.None, 0);
+                Owner.SpriteBatch.DrawString(DrawHelper.Fonts[3], Message, center + offset - Vector2.One * 2.4f, invCol * 0.6f * (fade * fade), 0, Utils.GetCenter(DrawHelper.Fonts[3], Message), 1, SpriteEffects.None, 0);
+                Owner.SpriteBatch.DrawString(DrawHelper.Fonts[3], Message, center + offset, col * (fade * fade), 0, Utils.GetCenter(DrawHelper.Fonts[3], Message), 1, SpriteEffects.None, 0);
 
                 float alph = 1;
-                DrawHelper.DrawButton(Owner.SpriteBatch, Buttons.A, center + ABtnOffset + offset, 1, Color.White * alph * temp);
+                DrawHelper.DrawButton(Owner.SpriteBatch, Buttons.A, center + ABtnOffset + offset, 1, Color.White * alph * fade);
 
                 for(int i = 0; i < 4; i++)
-                    this.drawOne(i, temp, ref col, ref invCol);
+                    this.drawOne(i, fade, ref col, ref invCol);
             }
 
             // The curtain value is 1 at an alpha of 0 or 1 and 0 at 0.5. It is not drawn while
@@ -190,30 +190,30 @@ namespace ShadowShapes.Menus
         {
             // Slots slide up from 360 px below as alph reaches 1.
             Vector2 upDown = new Vector2(0, (1 - alph) * 360);
-            Vector2 downTen = Vector2.UnitY * 3;
+            Vector2 shadowDrop = Vector2.UnitY * 3;
 
             // Each slot is outlined with 6 px borders, shifted by the same slide offset.
             foreach(Rectangle rect in Utils.GetRectangleBorders(PlayerRects[i], 6, Utils.RectangleBorderTmp))
             {
-                var Temp = rect;
-                Temp.Y += (int) upDown.Y;
+                var shifted = rect;
+                shifted.Y += (int) upDown.Y;
 
                 Owner.SpriteBatch.Draw(Utils.Pixel(Owner.GraphicsDevice),
-                        Temp, col * alph);
+                        shifted, col * alph);
             }
             
             // draw text
             Vector2 pos = upDown + new Vector2(PlayerRects[i].Center.X, PlayerRects[i].Center.Y);
             
             var font = DrawHelper.Fonts[2];
-            Owner.SpriteBatch.DrawString(font, "Controller", pos + ControllerOffset + downTen, invCol * (alph * alph), 0, Utils.GetCenter(font, "Controller"), 1, SpriteEffects.None, 0);
+            Owner.SpriteBatch.DrawString(font, "Controller", pos + ControllerOffset + shadowDrop, invCol * (alph * alph), 0, Utils.GetCenter(font, "Controller"), 1, SpriteEffects.None, 0);
             Owner.SpriteBatch.DrawString(font, "Controller", pos + ControllerOffset, col * alph, 0, Utils.GetCenter(font, "Controller"), 1, SpriteEffects.None, 0);
 
             // Names of eight or more characters switch to the smaller font.
             if(ControllerNames[i].Length >= 8)
                 font = DrawHelper.Fonts[1];
 
-            Owner.SpriteBatch.DrawString(font, ControllerNames[i], pos + NameOffset + downTen, invCol * (alph * alph), 0, Utils.GetCenter(font, ControllerNames[i]), 1, SpriteEffects.None, 0);
+            Owner.SpriteBatch.DrawString(font, ControllerNames[i], pos + NameOffset + shadowDrop, invCol * (alph * alph), 0, Utils.GetCenter(font, ControllerNames[i]), 1, SpriteEffects.None, 0);
             Owner.SpriteBatch.DrawString(font, ControllerNames[i], pos + NameOffset, col * alph, 0, Utils.GetCenter(font, ControllerNames[i]), 1, SpriteEffects.None, 0);
 
             if(this.Selected[i])

@@ -45,9 +45,9 @@ namespace ShadowShapes.Menus
         {
             base.UpdateMenuEntryLocations();
 
-            Vector2 reset = Vector2.Zero;
+            Vector2 lift = Vector2.Zero;
             foreach (var me in MenuEntries)
-                me.Position -= (reset += Vector2.UnitY * 8);
+                me.Position -= (lift += Vector2.UnitY * 8);
         }
 
         protected override void OnSelectEntry(int entryIndex, PlayerIndex playerIndex)

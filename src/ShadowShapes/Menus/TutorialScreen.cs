@@ -39,11 +39,11 @@ namespace ShadowShapes.Menus
 			// posneg runs from -1 to 1 over the transition. The image only appears in the second
 			// half, while the curtain is strongest at both ends.
 			float posneg = 2*(TransitionAlpha-0.5f),
-			      unicurt = Math.Max(0, posneg),
-			      bicurt = Math.Abs(posneg);
+			      imageAlpha = Math.Max(0, posneg),
+			      curtain = Math.Abs(posneg);
 			Owner.SpriteBatch.Begin();
-			Owner.SpriteBatch.Draw(TutorialImg, Owner.GraphicsDevice.Viewport.GetCenter(), null, Color.White * unicurt, 0, TutorialImg.GetCenter(), 1, SpriteEffects.None, 0);
-			DrawHelper.DrawCurtain(Owner.SpriteBatch, bicurt);
+			Owner.SpriteBatch.Draw(TutorialImg, Owner.GraphicsDevice.Viewport.GetCenter(), null, Color.White * imageAlpha, 0, TutorialImg.GetCenter(), 1, SpriteEffects.None, 0);
+			DrawHelper.DrawCurtain(Owner.SpriteBatch, curtain);
 			Owner.SpriteBatch.End();
 			base.Draw(gameTime);
 		}
