@@ -226,9 +226,9 @@ namespace JalraBex
 			// Scrolls a fixed step per call, not per elapsed time: 720*(2/3)/60 = 8 pixels per
 			// update, and it stops exactly on the target.
 			if (Position.Y < TargPosition.Y)
-				Position.Y = (float) Math.Min(TargPosition.Y, Position.Y + (1 / 60f) * ScreenSize.Y * (2 / 3f));
+				Position.Y = Math.Min(TargPosition.Y, Position.Y + (1 / 60f) * ScreenSize.Y * (2 / 3f));
 			else if (Position.Y > TargPosition.Y)
-				Position.Y = (float) Math.Max(TargPosition.Y, Position.Y - (1 / 60f) * ScreenSize.Y * (2 / 3f));
+				Position.Y = Math.Max(TargPosition.Y, Position.Y - (1 / 60f) * ScreenSize.Y * (2 / 3f));
 
 			#region Animation
 			for (int i = 0; i < Ads.Length; i++)
@@ -418,7 +418,7 @@ namespace JalraBex
 				txtLeftSide.X += txtLeftSide.Width;
 				// The screenshot gets the width left to the right of the text column, and its
 				// height is capped to keep a 16:9 shape.
-				txtLeftSide.Width = (int) ((float) ButtonBorderWidth*-1.5 + txtBounds.Width - txtLeftSide.Width);
+				txtLeftSide.Width = (int) (ButtonBorderWidth*-1.5 + txtBounds.Width - txtLeftSide.Width);
 				int ssMax = Math.Min(txtLeftSide.Height, (int) (txtLeftSide.Width * ScreenshotAspect));
 				txtLeftSide.Height = ssMax;
 				Spb.Draw(ad.GetScreen(SsIx), txtLeftSide, Color.White);

@@ -8,20 +8,20 @@ namespace ShadowShapes
     {
         public Vector3 Normal;
 
-        protected readonly Microsoft.Xna.Framework.Game Game;
+        protected readonly Game Game;
 
-        public Billboard(Microsoft.Xna.Framework.Game game) : this(game, null, 0f, 0f, Vector3.Zero, Vector3.Zero, 0f) { }
-        public Billboard(Microsoft.Xna.Framework.Game game, String textureFile, float w, float h,
+        public Billboard(Game game) : this(game, null, 0f, 0f, Vector3.Zero, Vector3.Zero, 0f) { }
+        public Billboard(Game game, String textureFile, float w, float h,
                                                  Vector3 location, Vector3 normal) :
             this(game, game.Content.Load<Texture2D>(textureFile), w, h,location,normal,0f){}
         
         /// <summary>
         /// Width is 1 and height follows the texture's aspect, so a 256x128 texture gives 1 by 0.5.
         /// </summary>
-        public Billboard(Microsoft.Xna.Framework.Game game, Texture2D texture, Vector3 location, Vector3 normal) :
-            this(game, texture, 1, (float)texture.Height / (float)texture.Width, location, normal, 0f) { }
+        public Billboard(Game game, Texture2D texture, Vector3 location, Vector3 normal) :
+            this(game, texture, 1, (float)texture.Height / texture.Width, location, normal, 0f) { }
 
-        public Billboard(Microsoft.Xna.Framework.Game game, Texture2D texture, float w, float h,
+        public Billboard(Game game, Texture2D texture, float w, float h,
                                                  Vector3 location, Vector3 normal, float angle)
         {
             Location = location;
@@ -48,13 +48,13 @@ namespace ShadowShapes
             // The quad is scaled in X and Z, stood upright by Correction, spun about Z by
             // Rotation, then placed and turned by the billboard.
             Matrix drawMat = 
-                Microsoft.Xna.Framework.Matrix.CreateScale(Scale.X, 1, Scale.Y)
+                Matrix.CreateScale(Scale.X, 1, Scale.Y)
                 * Correction
-                * Microsoft.Xna.Framework.Matrix.CreateRotationZ(Rotation)
-                * Microsoft.Xna.Framework.Matrix.CreateBillboard(
+                * Matrix.CreateRotationZ(Rotation)
+                * Matrix.CreateBillboard(
                         Location, faceThis,
-                        Microsoft.Xna.Framework.Vector3.UnitY +
-                        Microsoft.Xna.Framework.Vector3.UnitZ * .0001f, null);
+                        Vector3.UnitY +
+                        Vector3.UnitZ * .0001f, null);
 
             // The effect belongs to the shared model, so every draw must set texture, alpha and
             // color again. A zero diffuse with color as emissive leaves it unshaded.

@@ -57,7 +57,7 @@ namespace ShadowShapes
             }
             else
             {
-                float r = MathHelper.Lerp((float)BaseScore, 0f, Math.Min(1, (float)((Elapsed - InitialScoreDelay).TotalSeconds / (Duration - InitialScoreDelay).TotalSeconds)));
+                float r = MathHelper.Lerp(BaseScore, 0f, Math.Min(1, (float)((Elapsed - InitialScoreDelay).TotalSeconds / (Duration - InitialScoreDelay).TotalSeconds)));
                 return (int)Math.Ceiling(r);
             }
         } }
@@ -247,7 +247,7 @@ namespace ShadowShapes
             int baseOdds = 300 - 40 * (3 - aic);
             // As the score drains, interpOdds shrinks toward its floor of 20, so AIs become more
             // eager the longer a round runs.
-            float interpOdds = 20f + Math.Max(0, baseOdds - 500f * ((float)(baseScore - score) / (float)baseScore));
+            float interpOdds = 20f + Math.Max(0, baseOdds - 500f * ((float)(baseScore - score) / baseScore));
             if (score == baseScore)
             {
                 interpOdds = baseOdds * 2;
@@ -283,7 +283,7 @@ namespace ShadowShapes
                     maxOdds*=0.92f;
                 }
             }
-            float bonus = 1f-(float)score/(float)baseScore;
+            float bonus = 1f-(float)score/baseScore;
             float interp = MathHelper.Clamp(bonus / scoreBase, 0f, 1f);
             float result = MathHelper.SmoothStep(minOdds,maxOdds, interp);
             Console.WriteLine("AI Guess Odds: "+result);
@@ -485,7 +485,7 @@ namespace ShadowShapes
             // The choices fade in during the second before the prep reaches 2 seconds.
             if (PrepTimer.Seconds == 2)
             {
-                choicesAlpha = MathHelper.Clamp((float)PrepTimer.Milliseconds / 1000f, 0f, 1f);
+                choicesAlpha = MathHelper.Clamp(PrepTimer.Milliseconds / 1000f, 0f, 1f);
             }
             else if (PrepTimer.Seconds > 2)
             {

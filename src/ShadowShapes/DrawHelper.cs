@@ -190,7 +190,7 @@ namespace ShadowShapes {
 			// The filled position stops at the last normal square. Later bonus rounds do not
 			// advance it. This requires at least two normal rounds, because diff divides by
 			// normalCt - 1.
-			int ix = Math.Min(gd.RoundIndex, gd.RoundCount - (1 + gd.ExtraLightningRounds)) - 0;
+			int ix = Math.Min(gd.RoundIndex, gd.RoundCount - (1 + gd.ExtraLightningRounds));
 			Vector2 diff = LineLength / (normalCt - 1) * Vector2.UnitY;
 			Vector2 start = LineStart;
 			Vector2 end = start + diff;

@@ -71,14 +71,12 @@ namespace ShadowShapes {
         }
 
         public Matrix CreateWorld() {
-            var scale = Scale;
-
             // The offset is negated so the item's own origin is shifted back by it, using Y as up.
             var wrld = Matrix.CreateWorld(-Offset, Facing, Vector3.UnitY);
 
             // Scaling after the world transform also scales the translation, so the offset is
             // measured in unscaled model units.
-            return wrld * Matrix.CreateScale(scale);
+            return wrld * Matrix.CreateScale(Scale);
         }
     }
 }

@@ -14,7 +14,7 @@ namespace ShadowShapes
 			TransitionOffTime = Utils.ThirdSecond;
 			Screen = screen;
 			// Sound is off when pausing over the countdown screen.
-			playSound = Screen as ShadowShapes.CountdownScreen == null;
+			playSound = Screen as CountdownScreen == null;
 		}
 		private readonly ScreenManagement.GameScreen Screen;
 		
@@ -27,7 +27,7 @@ namespace ShadowShapes
 			else if (item == "Quit")
 			{
 				(Screen as RevealScreen)?.ExitGame();
-				(Screen as ShadowShapes.CountdownScreen)?.ExitGame();
+				(Screen as CountdownScreen)?.ExitGame();
 				Screen.ExitScreen();
 				ExitScreen();
 			}

@@ -268,14 +268,12 @@ namespace ShadowShapes
    
             //this is a special value showing that the pulse needs to be started
             int pindex = (int)playerIndex;
-            ref TimeSpan pulse = ref pulses[pindex];
             // The motor starts on the next component update, not here.
-            pulse = TimeSpan.MinValue;
+            pulses[pindex] = TimeSpan.MinValue;
 
             // copy these so we can set it all up early and fire at will during our game loop
-            ref PulseData ps = ref pulseSettings[pindex];
             // Power is clamped to the range 0..1.
-            ps = new PulseData(duration, MathHelper.Clamp(leftPower, 0, 1), MathHelper.Clamp(rightPower, 0, 1));
+            pulseSettings[pindex] = new PulseData(duration, MathHelper.Clamp(leftPower, 0, 1), MathHelper.Clamp(rightPower, 0, 1));
         }
 
         public static void CancelPulse(PlayerIndex playerIndex)
@@ -284,8 +282,7 @@ namespace ShadowShapes
             GamePad.SetVibration(playerIndex, 0, 0);
 
             // set the start to zero so we'll start again if necessary
-            ref TimeSpan time = ref pulses[(int)playerIndex];
-            time = TimeSpan.Zero;
+            pulses[(int)playerIndex] = TimeSpan.Zero;
         }
 
         //this determines which players actually get rumbles and also shuts off rumbles when needed

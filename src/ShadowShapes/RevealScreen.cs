@@ -74,7 +74,7 @@ namespace ShadowShapes
 					if (ix < GD.Humans.Length && !humanGotIt)
 					{
 						humanGotIt = true;
-						Records.ItemsEncountered[GD.CurrentRound.Item.Name] = ++Records.ItemsEncountered[GD.CurrentRound.Item.Name];
+						++Records.ItemsEncountered[GD.CurrentRound.Item.Name];
 					}
 
 				}
@@ -166,10 +166,9 @@ namespace ShadowShapes
 					if (ScoreTimers[ix] == ScoreTime)
 						crash.Play(0.64f * TitleScreen.UserSoundSetting, 1f, 0f);
 
-					TimeSpan tsTemp;
 					// The cash or wrong sound fires once per player, halfway through that player's
 					// timer.
-					if ((tsTemp = ScoreTimers[ix] -= gameTime.ElapsedGameTime).TotalSeconds <= ScoreTimeF / 2 && 
+					if ((ScoreTimers[ix] -= gameTime.ElapsedGameTime).TotalSeconds <= ScoreTimeF / 2 && 
 						!SfxPlayed[ix] && ScoreDelta[ix] != 0 )
 					{
 						SfxPlayed[ix] = true;

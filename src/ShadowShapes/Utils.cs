@@ -221,7 +221,7 @@ namespace ShadowShapes
 
             // When the line is axis-aligned, the square root is skipped and the length is the
             // absolute difference.
-            float length = dx == 0 ? (float)Math.Abs(dy) : dy == 0 ? (float)Math.Abs(dx) : (float)Math.Sqrt(dx * dx + dy * dy);
+            float length = dx == 0 ? Math.Abs(dy) : dy == 0 ? Math.Abs(dx) : (float)Math.Sqrt(dx * dx + dy * dy);
 
             Vector2 size = new Vector2(length, width);
             Vector2 position = p1 + .5f * new Vector2(dx, dy);

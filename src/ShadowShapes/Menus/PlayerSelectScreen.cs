@@ -161,16 +161,14 @@ namespace ShadowShapes.Menus
                 // Maps TransitionAlpha from the range 0.5..1 onto 0..1. The message uses its
                 // square, so it fades in later than the title.
                 var fade = 2 * (this.TransitionAlpha - 0.5f);
-                var offset = new Vector2(0, 0);
                 
-                Owner.SpriteBatch.DrawString(DrawHelper.Fonts[5], Title, TitlePos + offset + Vector2.UnitY * 4, invCol * 0.8f * fade, 0, Utils.GetCenter(DrawHelper.Fonts[5], Title), 1, SpriteEffects.None, 0);
-                Owner.SpriteBatch.DrawString(DrawHelper.Fonts[5], Title, TitlePos + offset, col * fade, 0, Utils.GetCenter(DrawHelper.Fonts[5], Title), 1, SpriteEffects.None, 0);
-                Owner.SpriteBatch.DrawString(DrawHelper.Fonts[3], Message, center + offset + Vector2.One * 2.4f, invCol * 0.6f * (fade * fade), 0, Utils.GetCenter(DrawHelper.Fonts[3], Message), 1, SpriteEffects.None, 0);
-                Owner.SpriteBatch.DrawString(DrawHelper.Fonts[3], Message, center + offset - Vector2.One * 2.4f, invCol * 0.6f * (fade * fade), 0, Utils.GetCenter(DrawHelper.Fonts[3], Message), 1, SpriteEffects.None, 0);
-                Owner.SpriteBatch.DrawString(DrawHelper.Fonts[3], Message, center + offset, col * (fade * fade), 0, Utils.GetCenter(DrawHelper.Fonts[3], Message), 1, SpriteEffects.None, 0);
+                Owner.SpriteBatch.DrawString(DrawHelper.Fonts[5], Title, TitlePos + Vector2.UnitY * 4, invCol * 0.8f * fade, 0, Utils.GetCenter(DrawHelper.Fonts[5], Title), 1, SpriteEffects.None, 0);
+                Owner.SpriteBatch.DrawString(DrawHelper.Fonts[5], Title, TitlePos, col * fade, 0, Utils.GetCenter(DrawHelper.Fonts[5], Title), 1, SpriteEffects.None, 0);
+                Owner.SpriteBatch.DrawString(DrawHelper.Fonts[3], Message, center + Vector2.One * 2.4f, invCol * 0.6f * (fade * fade), 0, Utils.GetCenter(DrawHelper.Fonts[3], Message), 1, SpriteEffects.None, 0);
+                Owner.SpriteBatch.DrawString(DrawHelper.Fonts[3], Message, center - Vector2.One * 2.4f, invCol * 0.6f * (fade * fade), 0, Utils.GetCenter(DrawHelper.Fonts[3], Message), 1, SpriteEffects.None, 0);
+                Owner.SpriteBatch.DrawString(DrawHelper.Fonts[3], Message, center, col * (fade * fade), 0, Utils.GetCenter(DrawHelper.Fonts[3], Message), 1, SpriteEffects.None, 0);
 
-                float alph = 1;
-                DrawHelper.DrawButton(Owner.SpriteBatch, Buttons.A, center + ABtnOffset + offset, 1, Color.White * alph * fade);
+                DrawHelper.DrawButton(Owner.SpriteBatch, Buttons.A, center + ABtnOffset, 1, Color.White * fade);
 
                 for(int i = 0; i < 4; i++)
                     this.drawOne(i, fade, ref col, ref invCol);
