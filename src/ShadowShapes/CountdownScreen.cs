@@ -28,7 +28,7 @@ namespace ShadowShapes
         public readonly TimeSpan TimedownDuration;
         public TimeSpan Elapsed = TimeSpan.Zero;
 
-        public CountdownTimer():this(1000, Utils.HalfSecond, TimeSpan.FromSeconds(5))
+        public CountdownTimer():this(1000, Utils.HalfSecond, Utils.FiveSeconds)
         {
         }
 

@@ -57,7 +57,7 @@ namespace ShadowShapes.Menus {
 
             // Rows 0 to 5 keep their index even when an earlier row is locked, so a locked length
             // leaves a gap.
-            for (int i = 0; i < 6; i++) {
+            for (int i = 0; i < RoundsMenuScreen.MaxRoundLengths; i++) {
                 if (Records.UnlockedRoundIndex(i)) {
                     drawInfo(i, textAlpha);
                 }
