@@ -99,8 +99,8 @@ namespace TextUtils
 		#region TextBoxOptions [class]
 
 		/// <summary>
-		/// Drawing settings for DrawTextBox. Scale is never set by either constructor and is not
-		/// read by any method shown here.
+		/// Drawing settings for DrawTextBox. Scale is never set by either constructor, and nothing
+		/// reads it.
 		/// </summary>
 		public class TextBoxOptions
 		{
@@ -197,7 +197,7 @@ namespace TextUtils
 
 
 		/// <summary>
-		/// Earlier line-wrapping routine that no method shown here calls.
+		/// Earlier line-wrapping routine that nothing calls.
 		/// </summary>
 		static void oldDrawTextBox(this SpriteBatch spb,
 			SpriteFont font, string text, Rectangle bounds,
