@@ -268,7 +268,7 @@ namespace ShadowShapes
         /// The chance rises from minOdds to maxOdds as the score drains. This means late AI answers
         /// are more likely correct but earn fewer points.
         /// </summary>
-        private float getAiCorrectnessOdds(int aic)
+        private float getAiCorrectnessOdds(int playerIndex)
         {
             int score = CDT.Score;
             int baseScore = CDT.BaseScore;
